@@ -1,0 +1,88 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public class BlinkScript : MonoBehaviour
+{
+	public Color m_BlinkColor;
+
+	public List<Renderer> m_TargetRenderers;
+
+	/// <summary>
+	/// Colours are read in Awake, so m_TargetRenderers must be filled before then; later additions
+	/// have no stored base colour.
+	/// </summary>
+	private List<Color> mBaseColorList;
+	private Color mSpiderHeadBaseColor;
+
+	void Awake()
+	{
+		mBaseColorList = new List<Color>();
+		for(int i = 0; i < m_TargetRenderers.Count; i++)
+			mBaseColorList.Add(m_TargetRenderers[i].material.GetColor("_Color"));
+	}
+
+	public void SetSpiderHeadBaseColor(Color aColor)
+	{
+		mSpiderHeadBaseColor = aColor;
+	}
+
+	/// <summary>
+	/// Restarts any blink already running rather than stacking a second one.
+	/// </summary>
+	public void StartBlinking(float aTotalDuration, float aCoolDown)
+	{
+		StopCoroutine("Blink");
+
+		object[] mParams;
+		mParams = new object[2]{aTotalDuration, aCoolDown};
+
+		StartCoroutine("Blink", mParams);
+	}
+
+	public void StopAndReset()
+	{
+		StopCoroutine("Blink");
+
+		ResetColors();
+	}
+
+	private IEnumerator Blink(object[] aParams)
+	{
+		float mTimeElapsed = (float)aParams[0];
+		float mCoolDownDone = (float)aParams[1];
+
+		// The remaining time drops only by one frame's delta per flash, not by the real wait, so a
+		// blink runs far longer than aTotalDuration.
+		while( mTimeElapsed > 0 )
+		{
+			for(int i = 0; i < m_TargetRenderers.Count; i++)
+			{
+				m_TargetRenderers[i].material.SetColor("_Color", m_BlinkColor);
+			}
+
+			yield return new WaitForSeconds(0.05f);
+
+			ResetColors();
+
+			mTimeElapsed -= Time.deltaTime;
+
+			yield return new WaitForSeconds(mCoolDownDone);
+		}
+	}
+
+	private void ResetColors()
+	{
+		for(int i = 0; i < m_TargetRenderers.Count; i++)
+		{
+			// This renderer is reset to a colour set from outside instead of the one read in
+			// Awake.
+			if(m_TargetRenderers[i].name == "SkullSpiderHead")
+			{
+				m_TargetRenderers[i].material.SetColor("_Color", mSpiderHeadBaseColor);
+			}
+			else
+				m_TargetRenderers[i].material.SetColor("_Color", mBaseColorList[i]);
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class SetFloatOverTime : MonoBehaviour {
+
+	public string nameOfFloat = "_";
+	public Vector2 minMaxRange = new Vector2(0,1);
+	public float transitionTime = 1f;
+
+	public float startDelay = 0f;
+	
+	private float startTime = 0f;
+	
+	// Use this for initialization
+	void OnEnable() {
+		// The ramp begins startDelay seconds after enable, starting from minMaxRange.x.
+		startTime = Time.time + startDelay;
+		renderer.material.SetFloat(nameOfFloat, minMaxRange.x);
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		if(Time.time >= startTime)
+		{
+			// Not clamped: with range (0,1) and time 1, 2 s in gives 2, so the value keeps growing
+			// past y.
+			float position = ( (Time.time - startTime ) / transitionTime ) * (minMaxRange.y - minMaxRange.x ) + minMaxRange.x;
+			renderer.material.SetFloat(nameOfFloat, position);
+		}
+	}
+}
