@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
-using AllalorEngine.AudioManager;
+using FrimaEngine;
+using FrimaEngine.AudioManager;
 
 public class AnimationEventHandler : MonoBehaviour {
 	

@@ -73,7 +73,7 @@ public class FXManager : MonoSingleton<FXManager> {
 		return PoolManager.Instance.GetObjectForType(aRData.name, false);
 	}
 
-	public PlayingFX PlaySpiderFX(ESpiderFX aSpiderFX, Vector3 aPos, Vector3 aOrientation, float aDuration, bool aIsMandatory){
+	public PlayingFX PlaySpiderFX(ESpiderFX aSpiderFX, Vector3 aPos, Vector3 aOrientation, float aDuration = 2f, bool aIsMandatory = false){
 		RData lSpiderFXRData = mFXEnumToRDataMap.GetSpiderFXRData (aSpiderFX);
 		return PlayFXByRData (lSpiderFXRData, aPos, aOrientation, aDuration, aIsMandatory);
 	}
@@ -82,7 +82,7 @@ public class FXManager : MonoSingleton<FXManager> {
 		return mFXEnumToRDataMap.GetHeroFXRData (aHeroFX, aHeroType);
 	}
 
-	public PlayingFX PlayHeroFX(EHeroFX aHeroFX, GameEnums.HEROES aHeroType, Vector3 aPos, Vector3 aOrientation, float aDuration, bool aIsMandatory){
+	public PlayingFX PlayHeroFX(EHeroFX aHeroFX, GameEnums.HEROES aHeroType, Vector3 aPos, Vector3 aOrientation, float aDuration = 2f, bool aIsMandatory = false){
 		RData lHeroFXRData = mFXEnumToRDataMap.GetHeroFXRData (aHeroFX, aHeroType);
 
 		return PlayFXByRData (lHeroFXRData, aPos, aOrientation, aDuration, aIsMandatory);

@@ -1,11 +1,11 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using System.IO;
 using OptimizedSerialization;
 
-[AllalorManager]
+[FrimaManager]
 public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 {
 	const int SAVE_VERSION       = 1010;
@@ -29,8 +29,8 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	public int m_HighScore;
 	public string m_UnlockablePartsCSV;
 
-	AllalorEngine.RData mCurrentHeroRData;
-	AllalorEngine.RData mCurrentProtectorRData;
+	FrimaEngine.RData mCurrentHeroRData;
+	FrimaEngine.RData mCurrentProtectorRData;
 
 	private SaveHighScoreData[,] m_HighScoreData = new SaveHighScoreData[7, 6];
 
@@ -1020,8 +1020,8 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 			break;
 		}
 
-		mCurrentHeroRData = new AllalorEngine.RData("Prefabs/Toas", prefabHeroName, typeof(GameObject));
-		mCurrentProtectorRData = new AllalorEngine.RData("Prefabs", prefabProtectorName, typeof(GameObject));
+		mCurrentHeroRData = new FrimaEngine.RData("Prefabs/Toas", prefabHeroName, typeof(GameObject));
+		mCurrentProtectorRData = new FrimaEngine.RData("Prefabs", prefabProtectorName, typeof(GameObject));
 
 		SaveAll();
 	}
@@ -1031,12 +1031,12 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		return m_CurrentHero;
 	}
 
-	public AllalorEngine.RData GetCurrentHeroRData()
+	public FrimaEngine.RData GetCurrentHeroRData()
 	{
 		return mCurrentHeroRData;
 	}
 
-	public AllalorEngine.RData GetCurrentProtectorRData()
+	public FrimaEngine.RData GetCurrentProtectorRData()
 	{
 		return mCurrentProtectorRData;
 	}
@@ -1289,7 +1289,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		return null;
     }
 
-	public AllalorEngine.RData GetMapScreenFromElement( GameEnums.ELEMENTS aElement )
+	public FrimaEngine.RData GetMapScreenFromElement( GameEnums.ELEMENTS aElement )
 	{
 		switch( aElement )
 		{

@@ -25,4 +25,13 @@ public class PreloaderData : MonoBehaviour
     {
         yield break;
     }
+
+    /// <summary>
+    /// Runs a step of a subclass (its base PreLoad or UnLoad) as a coroutine of this object, to be
+    /// yielded on.
+    /// </summary>
+    protected Coroutine StartCoroutineAdvanced(IEnumerator aRoutine)
+    {
+        return StartCoroutine(aRoutine);
+    }
 }

@@ -1,4 +1,4 @@
-using AllalorEngine;
+using FrimaEngine;
 
 public class TermsOfUse : UIScreen
 {

@@ -1,4 +1,4 @@
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Shows the how-to-play picture chosen in TutorialManager when the screen wakes; closing it

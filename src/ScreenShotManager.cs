@@ -1,0 +1,19 @@
+using UnityEngine;
+using System.IO;
+using FrimaEngine;
+
+/// <summary>
+/// Saves a capture of the screen in the save folder, then hands it to the device gallery (iOS only;
+/// elsewhere the gallery call answers false and the file stays in the save folder).
+/// </summary>
+public class ScreenShotManager : MonoSingleton<ScreenShotManager>
+{
+	public string m_LastScreenShotPath;
+
+	public void TakeScreenShotAndSaveIt()
+	{
+		m_LastScreenShotPath = Path.Combine(Application.persistentDataPath, "ScreenShot_" + System.DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".png");
+		Application.CaptureScreenshot(m_LastScreenShotPath);
+		LegoNativeFunctions.SaveToGalleryIOS(m_LastScreenShotPath);
+	}
+}
