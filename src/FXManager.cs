@@ -53,6 +53,8 @@ public class FXManager : MonoSingleton<FXManager> {
 	}
 
 	protected override void Init() {
+		// The launcher creates this manager on a new object: the map asset is named here.
+		m_FXEnumToRDataMapRef = new RData("Prefabs", "FXEnumToRDataMap", typeof(FXEnumToRDataMapper));
 	}
 
 	public void Initialize() {
