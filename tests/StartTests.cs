@@ -19,6 +19,7 @@ public class StartTests : GameTest
 		Assert.True(ScreenManager.Instance.ContainsScreen(GameEnums.SCREEN.TITLE_SCREEN.ToRData()));
 		Assert.Equal(new[] { GameEnums.SCREEN.SETTING.ToRData() }, lApplication.m_SceneToLoad);
 		Assert.Same(lApplication, ApplicationManager.Instance);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
