@@ -293,6 +293,9 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		{
 			OnReset();
         }
+
+		// Load and reset restore the hero only: its hero and protector prefabs follow from it.
+		SetCurrentHero( m_CurrentHero );
 	}
 
 	public void Destroy()
@@ -1091,9 +1094,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 
 	public void EquipPart( GameEnums.CUSTOMIZATION_PART aPart , GameEnums.ELEMENTS aElement)
 	{
-		// The row is the hero enum cast to int, while GetEquippedPart and OnReset index rows by
-		// element.
-		m_CustomizationParts[(int)m_CurrentHero,(int)aPart] = (int)aElement;
+		m_CustomizationParts[(int)GetHeroElement(m_CurrentHero),(int)aPart] = (int)aElement;
 		SaveAll();
 	}
 
