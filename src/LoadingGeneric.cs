@@ -72,7 +72,7 @@ public class LoadingGeneric : UIScreenLoading
 		}
 		case KenBurnsMapper.TARGET_ANCHOR.TOP_RIGHT:
 		{
-			return new Vector3(0, -200, 0);
+			return new Vector3(-350, -200, 0);
 		}
 		case KenBurnsMapper.TARGET_ANCHOR.MIDDLE_LEFT:
 		{
