@@ -8,17 +8,18 @@ using H = GameEnums.HEROES;
 
 public class FrontEndTests : GameTest
 {
+	static readonly H[] BaseHeroes = { H.TAHU_FIRE, H.KOPAKA_ICE, H.ONUA_EARTH, H.GALI_WATER, H.POHATU_STONE, H.LEWA_JUNGLE };
 	static readonly string[] HeroNames = { "Tahu", "Kopaka", "Onua", "Gali", "Pohatu", "Lewa", "Tahu_Exclusive", "Kopaka_Exclusive", "Onua_Exclusive" };
 
-	protected static PlayerProfileManager Profile { get { return PlayerProfileManager.Instance; } }
+	static PlayerProfileManager Profile { get { return PlayerProfileManager.Instance; } }
 
-	protected static bool Shown(S aScreen)
+	static bool Shown(S aScreen)
 	{
 		return ScreenManager.Instance.ContainsScreen(aScreen.ToRData());
 	}
 
 	/// <summary>Managers launched on an English device, the profile loaded, aHero chosen.</summary>
-	protected static void Boot(H aHero)
+	static void Boot(H aHero)
 	{
 		EngineHost.DeviceLocale = "en_US";
 		LaunchManagers();
@@ -26,7 +27,7 @@ public class FrontEndTests : GameTest
 		Profile.SetCurrentHero(aHero);
 	}
 
-	protected static GameObject Obj(GameObject aParent, string aName)
+	static GameObject Obj(GameObject aParent, string aName)
 	{
 		GameObject lObject = new GameObject(aName);
 		lObject.transform.parent = aParent.transform;
@@ -34,7 +35,7 @@ public class FrontEndTests : GameTest
 	}
 
 	/// <summary>A prefab root, inactive until shown, carrying the screen's script.</summary>
-	protected static T Root<T>() where T : Component
+	static T Root<T>() where T : Component
 	{
 		GameObject lRoot = new GameObject(typeof(T).Name);
 		lRoot.SetActive(false);
@@ -42,7 +43,7 @@ public class FrontEndTests : GameTest
 	}
 
 	/// <summary>Gives each named field a child named after it, holding the field's component (or the bare object).</summary>
-	protected static void Wire(Component aScript, params string[] aFields)
+	static void Wire(Component aScript, params string[] aFields)
 	{
 		foreach (string lName in aFields)
 		{
@@ -53,15 +54,20 @@ public class FrontEndTests : GameTest
 	}
 
 	/// <summary>Registers the script's object as the screen's prefab, shows it, returns the shown script.</summary>
-	protected static T Show<T>(S aScreen, T aPrefab) where T : UIScreen
+	static T Show<T>(S aScreen, T aPrefab) where T : UIScreen
 	{
-		EngineHost.AddAsset(aScreen.ToRData().Path, aPrefab.gameObject);
-		ScreenManager.Instance.ShowScreen(aScreen.ToRData());
-		return (T)ScreenManager.Instance.GetScreen(aScreen.ToRData());
+		return Show(aScreen.ToRData(), aPrefab);
+	}
+
+	static T Show<T>(RData aScreen, T aPrefab) where T : UIScreen
+	{
+		EngineHost.AddAsset(aScreen.Path, aPrefab.gameObject);
+		ScreenManager.Instance.ShowScreen(aScreen);
+		return (T)ScreenManager.Instance.GetScreen(aScreen);
 	}
 
 	/// <summary>The hero-selector scene: the 3D camera (a screen of the Gameplay layer) and "Script" with one hero per hero value.</summary>
-	protected static HeroSelectorLevel BuildHeroScene()
+	static HeroSelectorLevel BuildHeroScene()
 	{
 		GameObject lCamera = new GameObject("Camera");
 		lCamera.tag = "MainCamera";
@@ -79,7 +85,7 @@ public class FrontEndTests : GameTest
 		return lLevel;
 	}
 
-	protected static HeroSelectorLevel Scene(S aSavedScreen)
+	static HeroSelectorLevel Scene(S aSavedScreen)
 	{
 		ApplicationManager.Instance.m_UIToShowInHeroSelector = aSavedScreen.ToRData();
 		HeroSelectorLevel lLevel = BuildHeroScene();
@@ -87,19 +93,24 @@ public class FrontEndTests : GameTest
 		return lLevel;
 	}
 
-	static void Swipe(float aFromX, float aToX)
+	static void Swipe(float aFromX, float aToX, float aToY = 300, int aHeldFrames = 1)
 	{
 		EngineHost.MousePosition = new Vector3(aFromX, 300, 0);
 		EngineHost.SetMouseButton(0, true);
-		EngineHost.Step();
-		EngineHost.MousePosition = new Vector3(aToX, 300, 0);
+		EngineHost.Step(aHeldFrames);
+		EngineHost.MousePosition = new Vector3(aToX, aToY, 0);
 		EngineHost.SetMouseButton(0, false);
 		EngineHost.Step();
 	}
 
-	static HeroSelector2 HeroSelector(H aHero)
+	/// <summary>The hero-selector scene showing its screen, aHero chosen and the boss beaten with aBossWinners.</summary>
+	static HeroSelector2 HeroSelector(H aHero, params H[] aBossWinners)
 	{
 		Boot(aHero);
+		foreach (H lHero in aBossWinners)
+		{
+			Profile.TagLordSpiderKill(lHero);
+		}
 		HeroSelector2 lPrefab = Root<HeroSelector2>();
 		lPrefab.gameObject.AddComponent<SwipeDetector>();
 		Wire(lPrefab, "mDescriptionGroup", "mFullScreenGroup", "m_ScreenCamera", "m_SwapHeroButton", "m_CustomizationButton",
@@ -155,6 +166,7 @@ public class FrontEndTests : GameTest
 		HeroSelector2 lSelector = HeroSelector(H.TAHU_FIRE);
 		int lChanges = 0;
 		Messenger.AddListener(EventConstants.LOCALIZED_CHANGED, () => lChanges++);
+		Messenger.AddListener(EventConstants.HERO_SELECTOR_HERO_CHANGED, () => lChanges++);
 
 		lSelector.OnLeftButtonClicked();
 		Assert.Equal(H.LEWA_JUNGLE, Profile.GetCurrentHero());
@@ -168,7 +180,7 @@ public class FrontEndTests : GameTest
 		Swipe(100, 400);
 		Swipe(400, 100);
 		Assert.Equal(H.KOPAKA_ICE_SPECIAL, Profile.GetCurrentHero());
-		Assert.Equal(6, lChanges);
+		Assert.Equal(12, lChanges);
 
 		lSelector.OnHeroSelected();
 
@@ -179,18 +191,24 @@ public class FrontEndTests : GameTest
 	}
 
 	[Theory]
+	[InlineData(130, 300, 1)]
+	[InlineData(300, 300, 20)]
+	[InlineData(160, 500, 1)]
+	public void TooShortTooSlowOrUpwardDragsDoNotSwipe(float aToX, float aToY, int aHeldFrames)
+	{
+		HeroSelector(H.GALI_WATER);
+
+		Swipe(100, aToX, aToY, aHeldFrames);
+
+		Assert.Equal(H.GALI_WATER, Profile.GetCurrentHero());
+	}
+
+	[Theory]
 	[InlineData(false, "campaign_title")]
 	[InlineData(true, "firstend_title")]
 	public void FirstSightOfABossTrophyOpensItsPopUpOnce(bool aAllHeroesWon, string aTitle)
 	{
-		EngineHost.DeviceLocale = "en_US";
-		LaunchManagers();
-		EngineHost.Step();
-		foreach (H lHero in aAllHeroesWon ? new[] { H.TAHU_FIRE, H.KOPAKA_ICE, H.ONUA_EARTH, H.GALI_WATER, H.POHATU_STONE, H.LEWA_JUNGLE } : new[] { H.KOPAKA_ICE })
-		{
-			Profile.TagLordSpiderKill(lHero);
-		}
-		HeroSelector2 lSelector = HeroSelector(H.KOPAKA_ICE);
+		HeroSelector2 lSelector = HeroSelector(H.KOPAKA_ICE, aAllHeroesWon ? BaseHeroes : new[] { H.KOPAKA_ICE });
 
 		Assert.True(Shown(S.POP_UP));
 		Assert.Equal(aTitle, ApplicationManager.Instance.m_FinalPopupTitle);
@@ -201,7 +219,7 @@ public class FrontEndTests : GameTest
 	}
 
 	[Fact]
-	public void DescriptionPanelShowsTheHerosTextsAndHoldsTheCarousel()
+	public void DescriptionPanelHoldsTheCarouselAndCustomizationTakesOver()
 	{
 		HeroSelector2 lSelector = HeroSelector(H.GALI_WATER);
 		EngineHost.StepSeconds(0.5f);
@@ -218,6 +236,10 @@ public class FrontEndTests : GameTest
 		lSelector.OnDescriptionCloseClicked();
 		Assert.Equal(lCameraX, Camera.main.transform.localPosition.x);
 		Assert.False(lSelector.mDescriptionGroup.activeSelf);
+
+		lSelector.OnCustomizationClicked();
+		Assert.False(Shown(S.HERO_SELECTOR));
+		Assert.True(Shown(S.CUSTOMIZATION));
 	}
 
 	[Fact]
@@ -267,9 +289,9 @@ public class FrontEndTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(H.TAHU_FIRE, H.LEWA_JUNGLE, -300f)]
-	[InlineData(H.LEWA_JUNGLE, H.TAHU_FIRE, 0f)]
-	public void CameraWrapsAroundBetweenTheFirstAndLastSlot(H aFrom, H aTo, float aX)
+	[InlineData(H.TAHU_FIRE, H.LEWA_JUNGLE, 1f, 60f, -300f)]
+	[InlineData(H.LEWA_JUNGLE, H.TAHU_FIRE, -360f, -301f, 0f)]
+	public void CameraWrapsAroundBetweenTheFirstAndLastSlot(H aFrom, H aTo, float aOutMin, float aOutMax, float aX)
 	{
 		Boot(aFrom);
 		Scene(S.TITLE_SCREEN);
@@ -277,7 +299,9 @@ public class FrontEndTests : GameTest
 
 		Profile.SetCurrentHero(aTo);
 		Messenger.Broadcast(EventConstants.HERO_SELECTOR_HERO_CHANGED);
-		EngineHost.StepSeconds(0.5f);
+		EngineHost.StepSeconds(0.1f);
+		Assert.InRange(Camera.main.transform.localPosition.x, aOutMin, aOutMax);
+		EngineHost.StepSeconds(0.4f);
 
 		Assert.Equal(aX, Camera.main.transform.localPosition.x);
 	}
@@ -290,7 +314,7 @@ public class FrontEndTests : GameTest
 		{
 			Profile.UnlockLevel(GameEnums.ELEMENTS.FIRE, i);
 		}
-		Scene(S.TITLE_SCREEN);
+		HeroSelectorLevel lScene = Scene(S.TITLE_SCREEN);
 		MapRegion lMap = Root<MapRegion>();
 		Wire(lMap, "m_IceButton", "m_FireButton", "m_EarthButton", "m_WaterButton", "m_StoneButton", "m_JungleButton", "m_RuinedCityButton", "m_CustomizationBtn");
 		Obj(lMap.m_CustomizationBtn.gameObject, "Daily");
@@ -302,7 +326,7 @@ public class FrontEndTests : GameTest
 		Assert.False(lMap.m_IceButton.isEnabled);
 		Assert.True(lMap.m_RuinedCityButton.isEnabled);
 		Assert.Equal(new[] { true, false }, lMap.m_ElementButtonGroup.Take(2).Select(aGroup => aGroup.transform.Find("Daily").gameObject.activeSelf));
-		Assert.False(GameObject.Find("Script").GetComponent<HeroSelectorLevel>().GetCurrentHero().activeSelf);
+		Assert.False(lScene.GetCurrentHero().activeSelf);
 		Assert.Equal(S.MAP_REGION.ToRData(), ApplicationManager.Instance.m_UIToShowInHeroSelector);
 
 		lMap.OnRuinedCityClick();
@@ -314,13 +338,8 @@ public class FrontEndTests : GameTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
-	[Fact]
-	public void MapDetailOffersTheFirstOpenLevelAndStartsIt()
+	static MapDetailViewGeneric MapDetail()
 	{
-		Boot(H.TAHU_FIRE);
-		Profile.UnlockLevel(GameEnums.ELEMENTS.FIRE, 1);
-		Profile.m_CurrentMapElement = GameEnums.ELEMENTS.FIRE;
-		Scene(S.TITLE_SCREEN);
 		MapDetailViewGeneric lMap = Root<MapDetailViewGeneric>();
 		Wire(lMap, "m_EndlessMode", "m_EndlessButtonGroup", "m_CustomizationBtn");
 		lMap.m_EndlessMode.AddComponent<UIButton>();
@@ -336,14 +355,24 @@ public class FrontEndTests : GameTest
 			lMap.m_ArenaButtons[i - 1].AddComponent<UIButton>();
 			lMap.m_ArenaButtonsCompleted.Add(Obj(lLevel, "Completed"));
 		}
-		lMap = Show(S.MAP_FIRE, lMap);
+		return lMap;
+	}
+
+	[Fact]
+	public void MapDetailOffersTheFirstOpenLevelAndStartsIt()
+	{
+		Boot(H.TAHU_FIRE);
+		Profile.UnlockLevel(GameEnums.ELEMENTS.FIRE, 1);
+		Profile.m_CurrentMapElement = GameEnums.ELEMENTS.FIRE;
+		HeroSelectorLevel lScene = Scene(S.TITLE_SCREEN);
+		MapDetailViewGeneric lMap = Show(S.MAP_FIRE, MapDetail());
 
 		Assert.Equal(new[] { false, true, true, true }, lMap.m_ArenaButtons.Select(aButton => aButton.activeSelf));
 		Assert.Equal(new[] { false, true, false, false }, lMap.m_ArenaButtons.Select(aButton => aButton.GetComponent<UIButton>().isEnabled));
 		Assert.Equal(new[] { true, false, false, false }, lMap.m_ArenaButtonsCompleted.Select(aMarker => aMarker.activeSelf));
 		Assert.Equal(new[] { false, true, false, false }, lMap.m_ArenaButtons.Select(aButton => aButton.transform.parent.Find("Daily").gameObject.activeSelf));
 		Assert.False(lMap.m_EndlessMode.GetComponent<UIButton>().isEnabled);
-		Assert.False(GameObject.Find("Script").GetComponent<HeroSelectorLevel>().GetCurrentHero().activeSelf);
+		Assert.False(lScene.GetCurrentHero().activeSelf);
 		Assert.Equal(S.MAP_FIRE.ToRData(), ApplicationManager.Instance.m_UIToShowInHeroSelector);
 
 		lMap.OnLevel2Click();
@@ -439,5 +468,44 @@ public class FrontEndTests : GameTest
 		EngineHost.StepSeconds(0.2f);
 		Assert.True(Shown(S.HERO_SELECTOR));
 		Assert.False(Shown(S.LOADING_PREGAME));
+	}
+
+	[Fact]
+	public void EndlessInTheDailyRegionStartsWithTheDailyLoot()
+	{
+		Boot(H.TAHU_FIRE);
+		foreach (H lHero in BaseHeroes)
+		{
+			Profile.TagLordSpiderKill(lHero);
+			Profile.UnlockLevel(Profile.GetHeroElement(lHero), 4);
+		}
+		GameEnums.ELEMENTS lDaily = Profile.GetElementDailyEndless();
+		Profile.m_CurrentMapElement = lDaily;
+		Scene(S.TITLE_SCREEN);
+		MapDetailViewGeneric lMap = Show(Profile.GetMapScreenFromElement(lDaily), MapDetail());
+
+		Assert.True(lMap.m_EndlessButtonGroup.transform.Find("Daily").gameObject.activeSelf);
+		Assert.True(lMap.m_EndlessMode.GetComponent<UIButton>().isEnabled);
+		lMap.OnEndlessClick();
+		EngineHost.Step();
+
+		Assert.True(ApplicationManager.Instance.m_StartedEndlessWithDailyLoot);
+		Assert.Equal(GameEnums.GetLevelName(lDaily) + "Endless", Application.loadedLevelName);
+	}
+
+	[Theory]
+	[InlineData(4, S.MAP_REGION)]
+	[InlineData(3, S.HERO_SELECTOR)]
+	public void MapDetailBackGoesToTheRegionMapOnceTheHerosLastLevelIsDone(int aLevelDone, S aBackTo)
+	{
+		Boot(H.TAHU_FIRE);
+		Profile.UnlockLevel(GameEnums.ELEMENTS.FIRE, aLevelDone);
+		Scene(S.TITLE_SCREEN);
+		MapDetailViewGeneric lMap = Show(S.MAP_FIRE, MapDetail());
+
+		lMap.OnBackClick();
+
+		Assert.False(Shown(S.MAP_FIRE));
+		Assert.True(Shown(aBackTo));
 	}
 }
