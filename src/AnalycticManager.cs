@@ -210,9 +210,8 @@ public class AnalycticManager : MonoSingleton<AnalycticManager> {
 	}
 
 	/// <summary>
-	/// Formats elapsed time as mm:ss with seconds rounded and then cut down to tens, e.g. 125.7 s
-	/// gives 2 min and round(5.7)=6, 6/10*10=0, so "02:00". A run over 99 minutes gives three
-	/// minute digits.
+	/// Formats elapsed time as mm:ss with seconds cut down to tens, e.g. 125.7 s gives 2 min and
+	/// 5/10*10=0, so "02:00". A run over 99 minutes gives three minute digits.
 	/// </summary>
 	string GetFormattedTimeTaken(){
 		float lTimeElapsed = mTimeTakenEnd - mTimeTakenStart;
@@ -221,7 +220,7 @@ public class AnalycticManager : MonoSingleton<AnalycticManager> {
 			return "Undefined";
 		}
 		int lMinute = (int)Mathf.Floor (lTimeElapsed / 60);
-		int lSecond = Mathf.RoundToInt (lTimeElapsed % 60.0f) / 10 * 10;
+		int lSecond = (int)Mathf.Floor (lTimeElapsed % 60.0f) / 10 * 10;
     
     	string lMinuteString = lMinute.ToString ();
     	string lSecondString = Mathf.RoundToInt ((float)lSecond).ToString ();

@@ -174,8 +174,8 @@ public class LocalizationManager : MonoSingleton<LocalizationManager>
 		//If we have language with country code (ex. English - US)
 		if(lLanguage == "en" || lLanguage == "zh")
 		{
-			if(lCountry == "us" || lCountry == "gb" 
-			   || lCountry == "cn" || lCountry == "tw") 
+			if((lLanguage == "en" && (lCountry == "us" || lCountry == "gb"))
+			   || (lLanguage == "zh" && (lCountry == "cn" || lCountry == "tw")))
 			{
 				return lLanguage + "_" + lCountry;
 			}

@@ -133,10 +133,10 @@ public class MapDetailViewGeneric : UIScreen
 			AnalycticManager.Instance.LogPageView("MapDetailRuinedCity");
 			break;
 		case GameEnums.ELEMENTS.STONE:
-			AnalycticManager.Instance.LogPageView("MapDetailRuinedStone");
+			AnalycticManager.Instance.LogPageView("MapDetailStone");
 			break;
 		case GameEnums.ELEMENTS.WATER:
-			AnalycticManager.Instance.LogPageView("MapDetailRuinedWater");
+			AnalycticManager.Instance.LogPageView("MapDetailWater");
 			break;
 		}
 	}

@@ -85,7 +85,7 @@ public class SettingPage : UIScreen {
                 return "en-gb";
             case "en_us":
                 return "en-us";
-            case "es_es":
+            case "es":
                 return "es-es";
             case "fi":
                 return "fi-fi";
