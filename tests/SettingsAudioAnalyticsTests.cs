@@ -36,6 +36,9 @@ public class SettingsAudioAnalyticsTests : GameTest
 		EngineHost.DeviceLocale = "es-ES";
 		LaunchManagers();
 		AddSettingPrefab();
+		GameObject lTermsPrefab = new GameObject("TermsOfUse");
+		lTermsPrefab.AddComponent<TermsOfUse>();
+		EngineHost.AddAsset("Screens/TermsOfUse", lTermsPrefab);
 		ScreenManager.Instance.ShowScreen(s_Pause);
 		GameObject lPauseObject = new GameObject("PauseMenu");
 		lPauseObject.SetActive(false);
@@ -47,6 +50,9 @@ public class SettingsAudioAnalyticsTests : GameTest
 		lPage.m_MusicSlider.value = 0f;
 		lPage.OnButton1Click();
 		lPage.OnButton2Click();
+		RData lTerms = GameEnums.SCREEN.TERMS_OF_USE.ToRData();
+		Assert.True(ScreenManager.Instance.ContainsScreen(lTerms));
+		((TermsOfUse)ScreenManager.Instance.GetScreen(lTerms)).OnCloseCliqued();
 		lPage.OnButton3Click();
 		string lSave = ProfileManager.InstanceQuick.GetFilePath("PlayerProfile");
 		File.Delete(lSave);
@@ -58,7 +64,7 @@ public class SettingsAudioAnalyticsTests : GameTest
 		Assert.Equal(0.01f, PlayerProfileManager.Instance.GetMusicVolume());
 		Assert.EndsWith("/es-es/go/7/cookie", EngineHost.OpenedUrls[0]);
 		Assert.EndsWith("/es-es/go/7/privacy", EngineHost.OpenedUrls[1]);
-		Assert.True(ScreenManager.Instance.ContainsScreen(GameEnums.SCREEN.TERMS_OF_USE.ToRData()));
+		Assert.False(ScreenManager.Instance.ContainsScreen(lTerms));
 		Assert.True(File.Exists(lSave));
 		Assert.True(ScreenManager.Instance.ContainsScreen(s_Pause));
 		Assert.False(ScreenManager.Instance.ContainsScreen(s_Setting));
