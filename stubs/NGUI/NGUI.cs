@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>A callback that a button or slider runs.</summary>
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();

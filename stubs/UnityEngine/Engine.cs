@@ -532,6 +532,8 @@ namespace UnityEngine
 			return lClone;
 		}
 
+		private static readonly MethodInfo s_MemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
 		/// <summary>A field value for the clone: engine objects of the copied hierarchy are swapped, arrays, lists and dictionaries are new containers.</summary>
 		private static object Remap(object aValue, Dictionary<object, object> aMap)
 		{
@@ -563,6 +565,23 @@ namespace UnityEngine
 				foreach (object lItem in (IList)aValue)
 				{
 					lCopy.Add(Remap(lItem, aMap));
+				}
+				return lCopy;
+			}
+			if (aValue is Delegate lDelegate)
+			{
+				return lDelegate.Target != null && aMap.TryGetValue(lDelegate.Target, out lMapped) ? Delegate.CreateDelegate(lType, lMapped, lDelegate.Method) : aValue;
+			}
+			if (lType.IsClass && lType.IsSerializable && lType.Assembly != typeof(object).Assembly)
+			{
+				// A serializable plain object is copied with the component, as the engine serializes it.
+				object lCopy = s_MemberwiseClone.Invoke(aValue, null);
+				for (Type lLevel = lType; lLevel != typeof(object); lLevel = lLevel.BaseType)
+				{
+					foreach (FieldInfo lField in lLevel.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						lField.SetValue(lCopy, Remap(lField.GetValue(aValue), aMap));
+					}
 				}
 				return lCopy;
 			}
