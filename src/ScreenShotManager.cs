@@ -8,12 +8,10 @@ using FrimaEngine;
 /// </summary>
 public class ScreenShotManager : MonoSingleton<ScreenShotManager>
 {
-	public string m_LastScreenShotPath;
-
 	public void TakeScreenShotAndSaveIt()
 	{
-		m_LastScreenShotPath = Path.Combine(Application.persistentDataPath, "ScreenShot_" + System.DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".png");
-		Application.CaptureScreenshot(m_LastScreenShotPath);
-		LegoNativeFunctions.SaveToGalleryIOS(m_LastScreenShotPath);
+		string lPath = Path.Combine(Application.persistentDataPath, "ScreenShot_" + System.DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".png");
+		Application.CaptureScreenshot(lPath);
+		LegoNativeFunctions.SaveToGalleryIOS(lPath);
 	}
 }

@@ -280,14 +280,15 @@ public class LevelScreensTests : GameTest
 			lProfile.UnlockLevel(lProfile.GetHeroElement(lHero), 4);
 			lProfile.TagLordSpiderKill(lHero);
 		}
+		lProfile.GetElementDailyEndless();
 		lProfile.SetHighScoreData(new SaveHighScoreData { mBestScore = 5000 });
 		ApplicationManager.Instance.m_StartedEndlessWithDailyLoot = aDaily;
 
-		Messenger.Broadcast(EventConstants.SCORE_CHANGED, 0);
+		Messenger.Broadcast(EventConstants.SCORE_CHANGED, 6000);
 		ResultScreen lResult = Show<ResultScreen>(GameEnums.SCREEN.RESULT_SCREEN, aPrefab => aPrefab.m_1ButtonContainer.SetActive(false));
+		ProfileManager.InstanceQuick.LoadDataFromFile("PlayerProfile");
 
-		Assert.Equal("", lResult.m_BestScore.text);
-		Assert.Equal("5 000", lResult.m_HighScore.text);
+		Assert.Equal(6000, lProfile.GetHighScoreData(aElement, aLevel).mBestScore);
 		Assert.Equal(aLoot, lResult.m_RewardLootPopup.activeSelf);
 		Assert.Equal(!aDaily, lProfile.IsEndlessDailyAvailable());
 		Assert.False(ApplicationManager.Instance.m_StartedEndlessWithDailyLoot);
