@@ -227,13 +227,15 @@ public class LevelScreensTests : GameTest
 		Assert.Equal(0f, lHud.m_Tank2.alpha);
 		Assert.Equal(GameEnums.TUTORIAL.SIGNATURE_MOVE, TutorialManager.Instance.m_TutorialToShow);
 		Assert.True(Shown(GameEnums.SCREEN.TUTORIAL));
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
 	public void ResultScreenSavesTheBestScoreGivesFirstClearLootAndGoesOn()
 	{
 		PlayerProfileManager lProfile = Profile(GameEnums.ELEMENTS.FIRE, 2);
-		LevelScene();
+		GameCamera lCamera = LevelScene();
+		lCamera.Initialize(new GameObject("Target").transform, true);
 		lProfile.SetHighScoreData(new SaveHighScoreData { mBestScore = 1000 });
 		ScreenManager.Instance.ShowScreen(GameEnums.SCREEN.HUD.ToRData());
 		ApplicationManager.Instance.m_IsInGame = true;
@@ -248,6 +250,7 @@ public class LevelScreensTests : GameTest
 
 		Assert.False(ApplicationManager.Instance.m_IsInGame);
 		Assert.False(Shown(GameEnums.SCREEN.HUD));
+		Assert.Equal(new Vector3(-6, 0, 0), lCamera.transform.position);
 		Assert.Equal("x12", lResult.m_BestCombo.text);
 		Assert.Equal("1 500", lResult.m_BestScore.text);
 		Assert.Equal("1 500", lResult.m_HighScore.text);
@@ -263,6 +266,7 @@ public class LevelScreensTests : GameTest
 		lResult.OnNextLevelClicked();
 		EngineHost.Step();
 		Assert.Equal(new[] { "WaitAndGotoNextLevel" }, lSequences);
+		Assert.Equal(Vector3.zero, lCamera.transform.position);
 		Assert.False(Shown(GameEnums.SCREEN.RESULT_SCREEN));
 		Assert.Empty(EngineHost.Errors);
 	}
