@@ -1,0 +1,279 @@
+using System.Collections.Generic;
+using System.Reflection;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The hero in a level: each test builds what the level scene, its prefabs and the loading screen hold.</summary>
+public class HeroTests : GameTest
+{
+	static readonly Vector3 SPAWN = new Vector3(10, 0, 5);
+	PlayerController mHero;
+	GameObject mBody;
+	readonly List<string> mHeard = new List<string>();
+	readonly Dictionary<string, object> mLast = new Dictionary<string, object>();
+
+	static GameObject Node(string aName, GameObject aParent = null, bool aActive = true)
+	{
+		GameObject lObject = new GameObject(aName);
+		lObject.SetActive(aActive);
+		if (aParent != null)
+		{
+			lObject.transform.parent = aParent.transform;
+		}
+		return lObject;
+	}
+
+	static Material Mat()
+	{
+		return new Material(Shader.Find("Unlit"));
+	}
+
+	static GameObject HeroPrefab()
+	{
+		GameObject lHero = Node("Tahu", null, false);
+		lHero.tag = "Player";
+		lHero.layer = LayerConstants.PLAYER;
+		lHero.AddComponent<Rigidbody>().drag = 10;
+		lHero.AddComponent<CapsuleCollider>();
+		lHero.AddComponent<BulletTimeController>();
+		lHero.AddComponent<CustomizationHandler>().m_CustoAnchorList.Clear();
+		string b = "Master_Fire:jnt_";
+		GameObject lJoints = Node("Master_Fire:jnts", Node("Master_Fire", lHero));
+		Node(b + "head", Node(b + "torso", Node(b + "spine_01", Node(b + "cog", Node(b + "root", lJoints)))));
+		Node(b + "Weapon_R", lJoints);
+		Node(b + "Weapon_L", lJoints);
+		lHero.AddComponent<ToaFXHandler>().m_HeroType = GameEnums.HEROES.TAHU_FIRE;
+		GameObject lBody = Node("Body", lHero);
+		lBody.AddComponent<Animator>();
+		AnimationEventHandler lEvents = lBody.AddComponent<AnimationEventHandler>();
+		lEvents.m_HP3OnlyVisible = new List<Transform> { Node("GoldenArmour", lBody).transform };
+		lEvents.m_HP3OnlyNonvisible = new List<Transform>();
+		lEvents.m_Special3OnlyVisible = new List<Transform> { Node("ProtectorArms", lBody).transform };
+		lEvents.m_Mask = Node("Mask", lBody).transform;
+		lEvents.m_Mask.gameObject.AddComponent<MeshRenderer>().material = Mat();
+		lEvents.m_Eyes = Node("Eyes", lBody);
+		PlayerController lController = lHero.AddComponent<PlayerController>();
+		lController.m_HeroType = GameEnums.HEROES.TAHU_FIRE;
+		lController.m_ComboToEnergyTable = new List<DEnergyPerComboCount> { new DEnergyPerComboCount { m_RequiredComboCount = 2, m_Energy = 3 } };
+		return lHero;
+	}
+
+	static void Prefabs()
+	{
+		EngineHost.AddAsset("Prefabs/Toas/Tahu", HeroPrefab());
+		GameObject lProtector = Node("Protector_Fire", null, false);
+		lProtector.AddComponent<ProtectorController>();
+		EngineHost.AddAsset("Prefabs/Protector_Fire", lProtector);
+		GameObject lCompass = Node("Compass", null, false);
+		lCompass.AddComponent<NavCompass>();
+		Node("Compass_PartB", lCompass);
+		Node("Compass_Arrow", lCompass).AddComponent<MeshRenderer>().material = Mat();
+		lCompass.SetActive(true);
+		EngineHost.AddAsset("Prefabs/Compass", lCompass);
+		GameObject lPastille = Node("Pastille", null, false);
+		lPastille.AddComponent<MeshRenderer>();
+		lPastille.AddComponent<SpiderPastille>().m_MatList = new List<Material> { Mat(), Mat(), Mat() };
+		EngineHost.AddAsset("Prefabs/Pastille", lPastille);
+		GameObject lSpider = Node("Spider", null, false);
+		lSpider.layer = LayerConstants.ENEMY;
+		lSpider.AddComponent<Rigidbody>();
+		lSpider.AddComponent<CapsuleCollider>().radius = 1;
+		lSpider.AddComponent<Animator>();
+		SpiderEnemy lEnemy = lSpider.AddComponent<SpiderEnemy>();
+		lEnemy.m_SpiderPastille = new RData("Prefabs", "Pastille", typeof(GameObject));
+		lEnemy.m_IdleLookatChangeCDMin = lEnemy.m_IdleLookatChangeCDMax = lEnemy.m_AttackInternalCD = 1000;
+		lEnemy.m_Shield = Node("Shield", lSpider);
+		EngineHost.AddAsset("Prefabs/Spider", lSpider);
+		GameObject lPreloader = Node("Generic", null, false);
+		PreloadGeneric lGeneric = lPreloader.AddComponent<PreloadGeneric>();
+		lGeneric.m_FXEnumToRDataMapRef = new RData("Prefabs", "FXEnumToRDataMap", typeof(FXEnumToRDataMapper));
+		lGeneric.m_ObjectToPool = new List<PreloadObject>
+		{
+			new PreloadObject { m_ObjToPreload = new RData("Prefabs", "Spider", typeof(GameObject)), m_Amount = 3 },
+			new PreloadObject { m_ObjToPreload = lEnemy.m_SpiderPastille, m_Amount = 3 },
+		};
+		EngineHost.AddAsset("ScenePreloading/Generic", lPreloader);
+	}
+
+	/// <summary>Runs a preloader step as the loading screen does (on a live object) until it ends.</summary>
+	static void RunOnLoader(System.Collections.IEnumerator aStep)
+	{
+		Coroutine lRun = Node("Loader").AddComponent<BulletTimeController>().StartCoroutine(aStep);
+		EngineHost.Step();
+		Assert.True(lRun.isDone);
+	}
+
+	static PreloaderData Preloader()
+	{
+		return ((GameObject)new RData("ScenePreloading", "Generic", typeof(GameObject)).target).GetComponent<PreloaderData>();
+	}
+
+	static Camera Dummy(string aName, Vector3 aPosition, float aPitch)
+	{
+		GameObject lDummy = Node(aName);
+		lDummy.transform.position = aPosition;
+		lDummy.transform.rotation = Quaternion.Euler(aPitch, 0, 0);
+		return lDummy.AddComponent<Camera>();
+	}
+
+	/// <summary>Managers, hero and prefabs preloaded, then the level scene: camera with its two views, spawn point.</summary>
+	void Load(int aMapId = 2)
+	{
+		LaunchManagers();
+		PlayerProfileManager.Instance.SetCurrentHero(GameEnums.HEROES.TAHU_FIRE);
+		PlayerProfileManager.Instance.m_CurrentMapElement = GameEnums.ELEMENTS.FIRE;
+		PlayerProfileManager.Instance.m_CurrentMapId = aMapId;
+		Prefabs();
+		RunOnLoader(Preloader().PreLoad());
+		GameObject lCamera = Node("Main Camera", null, false);
+		lCamera.tag = "MainCamera";
+		lCamera.AddComponent<Camera>();
+		GameCamera lGameCamera = lCamera.AddComponent<GameCamera>();
+		lGameCamera.m_CloseUpDummy = Dummy("CloseUp", SPAWN + new Vector3(0, 2, -6), 10);
+		lGameCamera.m_GameplayDummy = Dummy("Gameplay", SPAWN + new Vector3(0, 20, -20), 45);
+		lCamera.SetActive(true);
+		GameObject lSpawn = Node("SpawnPoint");
+		lSpawn.transform.position = SPAWN;
+		lSpawn.AddComponent<SpawnPoint>();
+	}
+
+	/// <summary>Load, then the intro as its clip plays it: hero placed, gameplay view, intro done.</summary>
+	void Intro()
+	{
+		Load();
+		EngineHost.StepSeconds(0.3f);
+		mHero = EnemyManager.GetCurrentPlayer();
+		mBody = mHero.transform.Find("Body").gameObject;
+		mBody.SendMessage("GotoGameplayCam", 0f);
+		mBody.SendMessage("InSeqDone");
+		EngineHost.Step();
+	}
+
+	void Hear(params string[] aEvents)
+	{
+		foreach (string lEvent in aEvents)
+		{
+			Messenger.AddListener(lEvent, () => mHeard.Add(lEvent));
+		}
+	}
+
+	void Keep<T>(string aEvent)
+	{
+		Messenger.AddListener<T>(aEvent, a => mLast[aEvent] = a);
+	}
+
+	string State
+	{
+		get
+		{
+			StateMachine lMachine = (StateMachine)typeof(PlayerController).GetField("mStateMachine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mHero);
+			return lMachine.CurrentState == null ? null : lMachine.CurrentState.ToString();
+		}
+	}
+
+	static SpiderEnemy Spider(Vector3 aPosition)
+	{
+		GameObject lSpider = PoolManager.Instance.GetObjectForType("Spider");
+		lSpider.transform.position = aPosition;
+		return lSpider.GetComponent<SpiderEnemy>();
+	}
+
+	/// <summary>Puts the mouse over the world point as the main camera sees it.</summary>
+	static void Point(Vector3 aWorld)
+	{
+		Transform lCamera = Camera.main.transform;
+		Vector3 lTo = aWorld - lCamera.position;
+		System.Func<Vector3, float> lAlong = a => lTo.x * a.x + lTo.y * a.y + lTo.z * a.z;
+		Vector3 lLocal = new Vector3(lAlong(lCamera.right), lAlong(lCamera.rotation * Vector3.up), lAlong(lCamera.forward));
+		float lTan = (float)System.Math.Tan(Camera.main.fieldOfView * System.Math.PI / 360);
+		float lWidth = Screen.width, lHeight = Screen.height;
+		EngineHost.MousePosition = new Vector3((lLocal.x / lLocal.z / (lTan * lWidth / lHeight) + 1) * lWidth / 2, (lLocal.y / lLocal.z / lTan + 1) * lHeight / 2, 0);
+	}
+
+	static void Tap(Vector3? aWorld = null)
+	{
+		if (aWorld.HasValue)
+		{
+			Point(aWorld.Value);
+		}
+		EngineHost.SetMouseButton(0, true);
+		EngineHost.Step();
+		EngineHost.SetMouseButton(0, false);
+		EngineHost.Step();
+	}
+
+	[Fact]
+	public void D1_HeroAndProtectorComeFromThePoolWaitForThePartsThenTheIntroStartsTheLevel()
+	{
+		Hear(EventConstants.SHOW_IN_LEVEL_LOADING_OVERLAY, EventConstants.HIDE_IN_LEVEL_LOADING_OVERLAY, EventConstants.LEVEL_START, EventConstants.TUTO_BASIC_MOVE);
+		Load(1);
+		EngineHost.Step();
+
+		mHero = EnemyManager.GetCurrentPlayer();
+		Assert.Equal("Tahu(Clone)", mHero.name);
+		Assert.Equal("Protector_Fire(Clone)", mHero.m_Protector.name);
+		Assert.False(mHero.m_Protector.activeSelf);
+		Assert.True(mHero.rigidbody.isKinematic);
+		Assert.NotEqual(SPAWN, mHero.transform.position);
+		Assert.Equal(new[] { "SHOW_IN_LEVEL_LOADING_OVERLAY" }, mHeard);
+
+		EngineHost.StepSeconds(0.25f);
+		mBody = mHero.transform.Find("Body").gameObject;
+		Assert.Equal(SPAWN, mHero.transform.position);
+		Assert.False(mHero.rigidbody.isKinematic);
+		Assert.True(mBody.GetComponent<Animator>().IsTriggerSet("LevelIntro"));
+		Assert.Null(State);
+
+		mBody.SendMessage("InSeqDone");
+		Assert.Equal("IDLE", State);
+		Assert.Equal(new[] { "SHOW_IN_LEVEL_LOADING_OVERLAY", "HIDE_IN_LEVEL_LOADING_OVERLAY", "LEVEL_START", "TUTO_BASIC_MOVE" }, mHeard);
+		Assert.NotNull(GameObject.Find("Compass(Clone)"));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void D2_HoldRunsTapDashesAndHitsCombosScoreAndBreak()
+	{
+		Intro();
+		Keep<int>(EventConstants.SCORE_CHANGED);
+		SpiderEnemy lSpider = Spider(SPAWN + new Vector3(0, 0, 14));
+		Vector3 lStart = mHero.transform.position;
+
+		Point(SPAWN + new Vector3(8, 0, 0));
+		EngineHost.SetMouseButton(0, true);
+		EngineHost.Step(5);
+		Assert.Equal("MOVING", State);
+		Assert.True(mHero.transform.position.x > lStart.x + 2);
+		EngineHost.SetMouseButton(0, false);
+		EngineHost.Step();
+		Assert.Equal("IDLE", State);
+
+		Tap(lSpider.transform.position);
+		Assert.Equal("ATTACKING", State);
+		EngineHost.Step(30);
+		Assert.True(Vector3.Distance(mHero.transform.position, lSpider.transform.position) <= 4.5f);
+		mBody.SendMessage("Hit");
+		Assert.Equal(1, mHero.ComboCount);
+		Assert.Equal(11, mLast[EventConstants.SCORE_CHANGED]);
+		Assert.Equal(2, lSpider.HP);
+		EngineHost.StepSeconds(0.25f);
+		Assert.Equal("TARGETING_WINDOW", State);
+		Assert.True(Time.timeScale < 1);
+
+		Tap(lSpider.transform.position);
+		EngineHost.Step(30);
+		mBody.SendMessage("Hit");
+		Assert.Equal(35, mLast[EventConstants.SCORE_CHANGED]);
+		Assert.Equal(1 + 3, mHero.mSigEnergy);
+		Assert.Equal(1 + 3, mHero.mProtectorEnergy);
+
+		EngineHost.StepSeconds(3f);
+		Assert.Equal("IDLE", State);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(0, mHero.ComboCount);
+		Assert.Equal(2, mHero.BestCombo);
+		Assert.Equal(new[] { 2 }, mHero.GetAverageComboList());
+		Assert.Empty(EngineHost.Errors);
+	}
+}
