@@ -18,17 +18,17 @@ public class NavCompass : MonoBehaviour
 		transform.position = new Vector3(1000000.0f, 1000000.0f, 1000000.0f);
 	}
 
-	/// <summary>
-	/// StopShowing removes this listener, so each call here must precede a ShowArenaExit.
-	/// </summary>
 	public void SetPlayerRef(Transform aPlayerRef)
 	{
-		Messenger.AddListener(EventConstants.KILL_COMPASS, OnKillCompass);
 		mPlayerRef = aPlayerRef;
 	}
 
+	/// <summary>
+	/// Listens for the kill event while showing; StopShowing removes the listener.
+	/// </summary>
 	public void ShowArenaExit()
 	{
+		Messenger.AddListener(EventConstants.KILL_COMPASS, OnKillCompass);
 		StartCoroutine("ShowNextGate");
 		StartCoroutine("TweenHandAlpha");
 	}

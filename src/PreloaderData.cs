@@ -27,11 +27,11 @@ public class PreloaderData : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs a step of a subclass (its base PreLoad or UnLoad) as a coroutine of this object, to be
-    /// yielded on.
+    /// Hands a step of a subclass (its base PreLoad or UnLoad) to the coroutine that yields on it,
+    /// which runs it nested: the preloader is a prefab the loading screen reads, not a live object.
     /// </summary>
-    protected Coroutine StartCoroutineAdvanced(IEnumerator aRoutine)
+    protected IEnumerator StartCoroutineAdvanced(IEnumerator aRoutine)
     {
-        return StartCoroutine(aRoutine);
+        return aRoutine;
     }
 }

@@ -261,7 +261,7 @@ public class HeroTests : GameTest
 		Assert.Equal("TARGETING_WINDOW", State);
 		Assert.True(Time.timeScale < 1);
 
-		Tap(lSpider.transform.position);
+		Tap(lSpider.transform.position + new Vector3(2.5f, 0, 0));
 		EngineHost.Step(30);
 		mBody.SendMessage("Hit");
 		Assert.Equal(35, mLast[EventConstants.SCORE_CHANGED]);
@@ -275,5 +275,197 @@ public class HeroTests : GameTest
 		Assert.Equal(2, mHero.BestCombo);
 		Assert.Equal(new[] { 2 }, mHero.GetAverageComboList());
 		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void D3_SignatureMoveProtectorAndGoldenMask()
+	{
+		Intro();
+		PlayerProfileManager.Instance.m_CurrentMapElement = GameEnums.ELEMENTS.RUINED_CITY;
+		SpiderEnemy lNear = Spider(SPAWN + new Vector3(3, 0, 3));
+		SpiderEnemy lFar = Spider(SPAWN + new Vector3(0, 0, 30));
+
+		mHero.mSigEnergy = mHero.m_ReqEnergySig1;
+		Messenger.Broadcast(EventConstants.UI_SIGNATURE_BTN_CLICK);
+		Assert.Equal("SPECIAL_ATTACK", State);
+		mBody.SendMessage("SpecialHit");
+		Assert.Equal(0, lNear.HP);
+		Assert.Equal(3, lFar.HP);
+		Assert.Equal(1, mHero.ComboCount);
+		mBody.SendMessage("SpecialAttackDone");
+		Assert.Equal("IDLE", State);
+		Assert.Equal(0, mHero.mSigEnergy);
+
+		mHero.mProtectorEnergy = mHero.m_ReqEnergyProtector;
+		Messenger.Broadcast(EventConstants.UI_PROTECTOR_BTN_CLICK);
+		GameObject lProtector = mHero.m_Protector;
+		Assert.True(lProtector.activeSelf);
+		Assert.Equal(mHero.transform.position - mHero.transform.right * 4, lProtector.transform.position);
+		Assert.Equal(0, mHero.mProtectorEnergy);
+		lProtector.SendMessage("RotateAndShoot");
+		lProtector.SendMessage("AnimOut");
+		Assert.True(lFar.GetComponent<Animator>().IsTriggerSet("StartHurt"));
+		lProtector.SendMessage("AnimOver");
+		Assert.False(lProtector.activeSelf);
+
+		mHero.mGoldenMaskEnergy = mHero.m_ReqEnergyGoldenMask;
+		EngineHost.Step();
+		Assert.Equal("POWER_UP", State);
+		Assert.Equal(3, mHero.HP);
+		Assert.True(mHero.IsInvincible);
+		mBody.SendMessage("ActivatePowerUp");
+		Assert.Equal(1f, mBody.transform.Find("Mask").renderer.material.GetFloat("_Golden"));
+		mBody.SendMessage("PowerUpDone");
+		Assert.Equal("IDLE", State);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void D4_HitsHurtThenKnockOutSixTapsGetTheHeroUp()
+	{
+		Intro();
+		Hear(EventConstants.ON_ENTER_KO, EventConstants.ON_KO_SPASM, EventConstants.ON_EXIT_KO);
+		Vector3 lSource = mHero.transform.position + mHero.transform.forward * 2;
+
+		mHero.ReceiveHit(lSource);
+		mHero.ReceiveHit(lSource);
+		Assert.Equal("HURT", State);
+		Assert.Equal(1, mHero.HP);
+		Assert.Equal(0f, Time.timeScale);
+		mBody.SendMessage("HurtDone");
+		Assert.Equal("IDLE", State);
+		EngineHost.StepSeconds(1.3f);
+		Assert.False(mHero.IsInvincible);
+		Assert.Equal(1f, Time.timeScale);
+
+		mHero.ReceiveHit(lSource);
+		Assert.Equal("KO", State);
+		Tap();
+		mBody.SendMessage("EnableSpasmInput");
+		for (int i = 0; i < 5; i++)
+		{
+			Tap();
+		}
+		Assert.False(mBody.GetComponent<Animator>().IsTriggerSet("TriggerKOEnd"));
+		Tap();
+		Assert.True(mBody.GetComponent<Animator>().IsTriggerSet("TriggerKOEnd"));
+		mBody.SendMessage("KOOutDone");
+		Assert.Equal("IDLE", State);
+		Assert.Equal(2, mHero.HP);
+		Assert.Equal(new[] { "ON_ENTER_KO", "ON_KO_SPASM", "ON_KO_SPASM", "ON_KO_SPASM", "ON_KO_SPASM", "ON_KO_SPASM", "ON_KO_SPASM", "ON_EXIT_KO" }, mHeard);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Theory]
+	[InlineData("WaitAndGotoMap", "HeroSelector")]
+	[InlineData("WaitAndReplay", "Fire02")]
+	[InlineData("WaitAndGotoNextLevel", "Fire03")]
+	[InlineData("WaitAndGotoSpiderBoss", "RuinBridge")]
+	public void D5_LevelEndPlaysTheOutroThenLeavesForTheChosenLevel(string aRoute, string aLevel)
+	{
+		Intro();
+		Messenger.Broadcast(EventConstants.ARENA_LEVEL_COMPLETE);
+		Messenger.Broadcast(EventConstants.PLAY_OUT_SEQUENCE, aRoute);
+		Assert.True(mBody.GetComponent<Animator>().IsTriggerSet("Outro"));
+		EngineHost.Step();
+		Assert.Equal(mHero.transform.position + new Vector3(0, 2, -6), Camera.main.transform.position);
+		Tap(SPAWN + new Vector3(8, 0, 0));
+		Assert.Equal("IDLE", State);
+		EngineHost.StepSeconds(3.5f);
+		Assert.NotEqual(aLevel, Application.loadedLevelName);
+		EngineHost.StepSeconds(0.6f);
+		Assert.Equal(aLevel, Application.loadedLevelName);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void D14_CameraFollowsAndTheCompassPointsToTheNextGateUntilKilledInEachArena()
+	{
+		Intro();
+		Assert.Equal(mHero.transform.position + new Vector3(0, 20, -20), Camera.main.transform.position);
+		GameObject[] lTriggers = new GameObject[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject lGate = Node("Gate" + i);
+			lGate.transform.position = SPAWN + new Vector3(30 * i, 0, 30);
+			lGate.AddComponent<ArenaGate>();
+			lTriggers[i] = Node("Trigger", lGate);
+			lTriggers[i].AddComponent<BoxCollider>();
+			lTriggers[i].AddComponent<GateStayClosedTrigger>();
+		}
+		EngineHost.Step();
+		Transform lCompass = GameObject.Find("Compass(Clone)").transform;
+		for (int i = 0; i < 2; i++)
+		{
+			Messenger.Broadcast(EventConstants.ARENA_WON);
+			EngineHost.Step();
+			Assert.Equal(new Vector3(mHero.transform.position.x, 0.2f, mHero.transform.position.z), lCompass.position);
+			lTriggers[i].SendMessage("OnTriggerEnter", mHero.GetComponent<Collider>());
+			Assert.True(lCompass.position.x > 1000);
+		}
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void D15_TrailsFollowTheIntensityAndEffectsReturnToThePool()
+	{
+		GameObject lTrail = Node("Fire_NORMAL_MOVE_TRAIL", null, false);
+		Node("Tip", lTrail).AddComponent<SmoothFollow>().speed = 100;
+		Node("Base", lTrail).AddComponent<SmoothFollow>().speed = 100;
+		EngineHost.AddAsset("Prefabs/FX/Fire_NORMAL_MOVE_TRAIL", lTrail);
+		Intro();
+		EngineHost.StepSeconds(0.3f);
+		Transform lWeapon = mHero.transform.Find("Master_Fire/Master_Fire:jnts/Master_Fire:jnt_Weapon_R");
+		Assert.True(lWeapon.Find("Fire_NORMAL_WEAPON_TRAIL(Clone)").gameObject.activeSelf);
+		Transform lTip = mHero.transform.Find("Fire_NORMAL_MOVE_TRAIL(Clone)/Tip");
+		Assert.Equal(lWeapon.parent.Find("Master_Fire:jnt_root/Master_Fire:jnt_cog/Master_Fire:jnt_spine_01/Master_Fire:jnt_torso/Master_Fire:jnt_head").position, lTip.position);
+
+		int lPooled = PoolManager.Instance.CountPooled("Fire_SPECIAL_AOE");
+		mBody.SendMessage("PlayFXSpecialAOE");
+		Assert.Equal(lPooled - 1, PoolManager.Instance.CountPooled("Fire_SPECIAL_AOE"));
+		EngineHost.StepSeconds(3.1f);
+		Assert.Equal(lPooled, PoolManager.Instance.CountPooled("Fire_SPECIAL_AOE"));
+
+		Messenger.Broadcast(EventConstants.ARENA_LEVEL_COMPLETE);
+		Assert.Null(lWeapon.Find("Fire_NORMAL_WEAPON_TRAIL(Clone)"));
+		Assert.Equal("Fire_INTRO", FXManager.Instance.GetHeroFXData(FXManager.EHeroFX.INTRO, GameEnums.HEROES.TAHU_FIRE_SPECIAL).name);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void D16_PreloadPoolsTheLevelsEffectsHeroProtectorAndListThenUnloadDropsTheList()
+	{
+		Load();
+		Assert.Equal(5, PoolManager.Instance.CountPooled("Spider_DEATH"));
+		Assert.Equal(2, PoolManager.Instance.CountPooled("Fire_NORMAL_HIT"));
+		Assert.Equal(0, PoolManager.Instance.CountPooled("Water_NORMAL_HIT"));
+		Assert.Equal(1, PoolManager.Instance.CountPooled("Tahu"));
+		Assert.Equal(1, PoolManager.Instance.CountPooled("Protector_Fire"));
+		Assert.Equal(3, PoolManager.Instance.CountPooled("Spider"));
+
+		RunOnLoader(Preloader().UnLoad());
+		Assert.Equal(0, PoolManager.Instance.CountPooled("Spider"));
+		Assert.Equal(5, PoolManager.Instance.CountPooled("Spider_DEATH"));
+
+		GameObject lWater = Node("Water04", null, false);
+		PreloadWater04 lWater04 = lWater.AddComponent<PreloadWater04>();
+		lWater04.m_ObjectToPool = new List<PreloadObject> { new PreloadObject { m_ObjToPreload = new RData("Prefabs", "Spider", typeof(GameObject)), m_Amount = 2 } };
+		EngineHost.AddAsset("ScenePreloading/Water04", lWater);
+		RunOnLoader(lWater04.PreLoad());
+		Assert.Equal(2, PoolManager.Instance.CountPooled("Spider"));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Theory]
+	[InlineData(9, GameEnums.ELEMENTS.RUINED_CITY, "IDLE")]
+	[InlineData(35, GameEnums.ELEMENTS.FIRE, "SPECIAL_ATTACK")]
+	[InlineData(35, GameEnums.ELEMENTS.RUINED_CITY, "SPECIAL_ATTACK_2")]
+	public void SignatureLevelFollowsTheGaugeAndTheUnlock(int aEnergy, GameEnums.ELEMENTS aZone, string aState)
+	{
+		Intro();
+		PlayerProfileManager.Instance.m_CurrentMapElement = aZone;
+		mHero.mSigEnergy = aEnergy;
+		Messenger.Broadcast(EventConstants.UI_SIGNATURE_BTN_CLICK);
+		Assert.Equal(aState, State);
 	}
 }
