@@ -99,7 +99,7 @@ public class HeroTests : GameTest
 	/// <summary>Runs a preloader step as the loading screen does (on a live object) until it ends.</summary>
 	static void RunOnLoader(System.Collections.IEnumerator aStep)
 	{
-		Coroutine lRun = Node("Loader").AddComponent<BulletTimeController>().StartCoroutine(aStep);
+		Coroutine lRun = Node("Loader").AddComponent<PreloaderData>().StartCoroutine(aStep);
 		EngineHost.Step();
 		Assert.True(lRun.isDone);
 	}
@@ -222,6 +222,7 @@ public class HeroTests : GameTest
 		mBody = mHero.transform.Find("Body").gameObject;
 		Assert.Equal(SPAWN, mHero.transform.position);
 		Assert.False(mHero.rigidbody.isKinematic);
+		Assert.Equal(SPAWN + new Vector3(0, 2, -6), Camera.main.transform.position);
 		Assert.True(mBody.GetComponent<Animator>().IsTriggerSet("LevelIntro"));
 		Assert.Null(State);
 
