@@ -17,7 +17,7 @@ public class CustomizationScreen : UIScreen
 	/// <summary>
 	/// COUNT here means no slot is open, so the next slot click always opens its inventory.
 	/// </summary>
-	private GameEnums.CUSTOMIZATION_PART m_LastSelectedPart;
+	private GameEnums.CUSTOMIZATION_PART m_LastSelectedPart = GameEnums.CUSTOMIZATION_PART.COUNT;
 	private CustomizationHandler m_CustomizationHandler = null;
 
 	public GameObject mLeftUpperArm = null;
