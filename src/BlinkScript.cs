@@ -52,8 +52,7 @@ public class BlinkScript : MonoBehaviour
 		float mTimeElapsed = (float)aParams[0];
 		float mCoolDownDone = (float)aParams[1];
 
-		// The remaining time drops only by one frame's delta per flash, not by the real wait, so a
-		// blink runs far longer than aTotalDuration.
+		// Each flash takes the remaining time down by its flash and cool-down waits.
 		while( mTimeElapsed > 0 )
 		{
 			for(int i = 0; i < m_TargetRenderers.Count; i++)
@@ -65,7 +64,7 @@ public class BlinkScript : MonoBehaviour
 
 			ResetColors();
 
-			mTimeElapsed -= Time.deltaTime;
+			mTimeElapsed -= 0.05f + mCoolDownDone;
 
 			yield return new WaitForSeconds(mCoolDownDone);
 		}
