@@ -75,9 +75,11 @@ public class FrontEndTests : GameTest
 		lCamera.AddComponent<UIScreen>();
 		HeroSelectorLevel lLevel = new GameObject("Script").AddComponent<HeroSelectorLevel>();
 		lLevel.mAllCustoUIParts = new List<GameObject> { new GameObject("CustoUI") };
-		lLevel.mAllHeroes = HeroNames.Select(aName =>
+		lLevel.mAllHeroes = HeroNames.Select((aName, aIndex) =>
 		{
-			CustomizationHandler lParts = new GameObject(aName).AddComponent<CustomizationHandler>();
+			GameObject lHero = new GameObject(aName);
+			lHero.AddComponent<ToaFXHandler>().m_HeroType = (H)aIndex;
+			CustomizationHandler lParts = lHero.AddComponent<CustomizationHandler>();
 			lParts.m_CustoAnchorList.Clear();
 			lParts.enabled = false;
 			return lParts.gameObject;
@@ -449,13 +451,13 @@ public class FrontEndTests : GameTest
 		UISprite lComic = ((LoadingGeneric)ScreenManager.Instance.GetScreen(S.LOADING_GENERIC.ToRData())).m_BG;
 		EngineHost.StepSeconds(3.8f);
 
-		Assert.Equal("Fire03", Application.loadedLevelName);
 		Assert.Equal("Loading_Comic_Fire03_Atlas", lComic.atlasName);
 		Assert.Equal("Loading_Comic_Fire03_UI", lComic.spriteName);
 		Assert.Equal(new Vector3(-350, -200, 0), lComic.GetComponent<TweenPosition>().to);
 		Assert.True(Shown(S.LOADING_GENERIC));
 		EngineHost.StepSeconds(0.4f);
 		Assert.False(Shown(S.LOADING_GENERIC));
+		Assert.Equal("Fire03", Application.loadedLevelName);
 		Assert.Empty(EngineHost.Errors);
 	}
 

@@ -149,7 +149,10 @@ public class ScreenManager
 		m_LoadingScreen = aLoadingScreen;
 	}
 
-	/// <summary>Loads the level behind the loading screen set last, if any; that screen hides itself through EndLoading.</summary>
+	/// <summary>
+	/// Loads the level behind the loading screen set last: a loading screen does its work (its intro
+	/// ends a frame later) and the level loads when it ends; without one the level loads at once.
+	/// </summary>
 	public void ChangeLevel(string aLevelName)
 	{
 		Debug.Log("ScreenManager: changing level to " + aLevelName);
@@ -159,11 +162,13 @@ public class ScreenManager
 			ShowScreen(m_LoadingScreen);
 			lLoading = GetScreen(m_LoadingScreen) as UIScreenLoading;
 		}
-		Application.LoadLevel(aLevelName);
-		if (lLoading != null)
+		if (lLoading == null)
 		{
-			lLoading.StartCoroutine(lLoading.PlayIntro());
+			Application.LoadLevel(aLevelName);
+			return;
 		}
+		lLoading.m_LevelToLoad = aLevelName;
+		lLoading.StartCoroutine(lLoading.PlayIntro());
 	}
 
 	public void AddCamera(UIScreen aScreen, ScreenLayer aLayer)
@@ -214,9 +219,11 @@ namespace FrimaEngine
 		}
 	}
 
-	/// <summary>A screen shown during a level change: its intro ends a frame after the load, and EndLoading hides it.</summary>
+	/// <summary>A screen shown during a level change: its intro ends a frame after it shows; EndLoading loads the level and hides it.</summary>
 	public class UIScreenLoading : UIScreen
 	{
+		internal string m_LevelToLoad;
+
 		internal IEnumerator PlayIntro()
 		{
 			yield return null;
@@ -229,6 +236,10 @@ namespace FrimaEngine
 
 		protected void EndLoading()
 		{
+			if (m_LevelToLoad != null)
+			{
+				Application.LoadLevel(m_LevelToLoad);
+			}
 			OnAnimationDoneCall(false);
 			global::ScreenManager.Instance.HideScreen(this);
 		}
