@@ -12,6 +12,8 @@ public class BossTests : LevelTest
 	/// spawner, an arch, the walk-out points, a gate and the starter trigger.</summary>
 	public BossTests()
 	{
+		// The boss level is entered through LegoScreenManager's level start, which sets the flag.
+		ApplicationManager.Instance.m_IsInGame = true;
 		Gate();
 		mBoss = new GameObject("Boss").AddComponent<BossLordSkullSpider>();
 		mBoss.gameObject.AddComponent<Animator>();
