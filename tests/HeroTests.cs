@@ -117,7 +117,7 @@ public class HeroTests : GameTest
 		return lDummy.AddComponent<Camera>();
 	}
 
-	/// <summary>Managers, hero and prefabs preloaded, then the level scene: camera with its two views, spawn point.</summary>
+	/// <summary>Managers, hero and prefabs preloaded, then the level scene.</summary>
 	void Load(int aMapId = 2)
 	{
 		LaunchManagers();
@@ -126,6 +126,12 @@ public class HeroTests : GameTest
 		PlayerProfileManager.Instance.m_CurrentMapId = aMapId;
 		Prefabs();
 		RunOnLoader(Preloader().PreLoad());
+		Scene();
+	}
+
+	/// <summary>The level scene: camera with its two views, spawn point.</summary>
+	static void Scene()
+	{
 		GameObject lCamera = Node("Main Camera", null, false);
 		lCamera.tag = "MainCamera";
 		lCamera.AddComponent<Camera>();
@@ -204,10 +210,27 @@ public class HeroTests : GameTest
 	}
 
 	[Fact]
-	public void D1_HeroAndProtectorComeFromThePoolWaitForThePartsThenTheIntroStartsTheLevel()
+	public void D1_ALevelStartPreloadsBehindTheLoadingScreenThenTheHeroSpawnsAndItsIntroStartsTheLevel()
 	{
 		Hear(EventConstants.SHOW_IN_LEVEL_LOADING_OVERLAY, EventConstants.HIDE_IN_LEVEL_LOADING_OVERLAY, EventConstants.LEVEL_START, EventConstants.TUTO_BASIC_MOVE);
-		Load(1);
+		LaunchManagers();
+		PlayerProfileManager.Instance.SetCurrentHero(GameEnums.HEROES.TAHU_FIRE);
+		Prefabs();
+		LoadingGeneric lLoading = Node("LoadingGENERIC", null, false).AddComponent<LoadingGeneric>();
+		lLoading.m_BG = Node("BG", lLoading.gameObject).AddComponent<UISprite>();
+		KenBurnsMapper lPans = ScriptableObject.CreateInstance<KenBurnsMapper>();
+		lPans.m_Fire = new List<KenBurnsMapper.TARGET_ANCHOR> { KenBurnsMapper.TARGET_ANCHOR.MIDDLE_CENTER };
+		EngineHost.AddAsset("Data/KenBurns", lPans);
+		lLoading.m_KenBurnsMapper = new RData("Data", "KenBurns", typeof(KenBurnsMapper));
+		EngineHost.AddAsset(GameEnums.SCREEN.LOADING_GENERIC.ToRData().Path, lLoading.gameObject);
+		EngineHost.AddScene("Fire01", Scene);
+
+		LegoScreenManager.Instance.PlayLevel(GameEnums.ELEMENTS.FIRE, 1);
+		EngineHost.StepSeconds(4f);
+		Assert.Equal("", Application.loadedLevelName);
+		Assert.Equal(2, PoolManager.Instance.CountPooled("Fire_INTRO"));
+		EngineHost.StepSeconds(0.2f);
+		Assert.Equal("Fire01", Application.loadedLevelName);
 		EngineHost.Step();
 
 		mHero = EnemyManager.GetCurrentPlayer();

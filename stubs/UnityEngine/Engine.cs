@@ -572,7 +572,7 @@ namespace UnityEngine
 			{
 				return lDelegate.Target != null && aMap.TryGetValue(lDelegate.Target, out lMapped) ? Delegate.CreateDelegate(lType, lMapped, lDelegate.Method) : aValue;
 			}
-			if (lType.IsClass && lType.IsSerializable && lType.Assembly != typeof(object).Assembly)
+			if (lType.IsClass && Attribute.IsDefined(lType, typeof(SerializableAttribute)) && lType.Assembly != typeof(object).Assembly)
 			{
 				// A serializable plain object is copied with the component, as the engine serializes it.
 				object lCopy = s_MemberwiseClone.Invoke(aValue, null);
