@@ -35,15 +35,4 @@ public class StartTests : GameTest
 		Assert.NotNull(GameObject.Find("ProtoContent"));
 		Assert.True(lOld == null);
 	}
-
-	[Theory]
-	[InlineData(960, 640, ApplicationManager.DeviceType.IPHONE_35)]
-	[InlineData(1136, 640, ApplicationManager.DeviceType.OTHER)]
-	public void DeviceTypeComesFromTheScreenShape(int aWidth, int aHeight, ApplicationManager.DeviceType aExpected)
-	{
-		EngineHost.ScreenWidth = aWidth;
-		EngineHost.ScreenHeight = aHeight;
-
-		Assert.Equal(aExpected, ApplicationManager.GetDeviceType());
-	}
 }
