@@ -82,28 +82,25 @@ public class ScreenManager
 
 	public void HideScreen(RData aScreen)
 	{
-		foreach (ShownScreen lShown in m_Screens.Where(aShown => aShown.m_Data == aScreen).ToList())
-		{
-			Hide(lShown);
-		}
+		HideWhere(aShown => aShown.m_Data == aScreen);
 	}
 
 	internal void HideScreen(UIScreen aScreen)
 	{
-		foreach (ShownScreen lShown in m_Screens.Where(aShown => aShown.m_Screen == aScreen).ToList())
-		{
-			Hide(lShown);
-		}
+		HideWhere(aShown => aShown.m_Screen == aScreen);
 	}
 
-	void Hide(ShownScreen aShown)
+	void HideWhere(Func<ShownScreen, bool> aMatch)
 	{
-		m_Screens.Remove(aShown);
-		if (aShown.m_Screen != null)
+		foreach (ShownScreen lShown in m_Screens.Where(aMatch).ToList())
 		{
-			UnityEngine.Object.Destroy(aShown.m_Screen.gameObject);
+			m_Screens.Remove(lShown);
+			if (lShown.m_Screen != null)
+			{
+				UnityEngine.Object.Destroy(lShown.m_Screen.gameObject);
+			}
+			Debug.Log("ScreenManager: hiding " + lShown.m_Data.name);
 		}
-		Debug.Log("ScreenManager: hiding " + aShown.m_Data.name);
 	}
 
 	/// <summary>Called by a screen that is destroyed without being hidden.</summary>
@@ -114,10 +111,7 @@ public class ScreenManager
 
 	public void HideScreenLayer(ScreenLayer aLayer)
 	{
-		foreach (ShownScreen lShown in m_Screens.Where(aShown => aShown.m_Layer == aLayer).ToList())
-		{
-			Hide(lShown);
-		}
+		HideWhere(aShown => aShown.m_Layer == aLayer);
 	}
 
 	public bool ContainsScreen(RData aScreen)
