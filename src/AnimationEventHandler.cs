@@ -165,7 +165,10 @@ public class AnimationEventHandler : MonoBehaviour {
 		}
 		// StopKOSequence pools the effect and clears mStunFX, so this line is reached only when
 		// the loop finished on its own.
-		FXManager.Instance.AddToPool(mStunFX.gameObject);
+		if (mStunFX != null)
+		{
+			FXManager.Instance.AddToPool(mStunFX.gameObject);
+		}
 		mStunFX = null;
 		SetTrigger("TriggerKOEnd");
 	}

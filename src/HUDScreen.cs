@@ -325,6 +325,7 @@ public class HUDScreen : UIScreen {
 			StopCoroutine("FadeBackObjectProtector");
 			StartCoroutine("ExpandAndFadeObject", m_ProtectorFullBlueAnim);
 			m_ProtectorBlueLight.gameObject.SetActive(true);
+			StartCoroutine("StartFadeBlueLight1", m_ProtectorBlueLight);
 		}
 		else // JUST FADE BACK
 		{
@@ -666,6 +667,7 @@ public class HUDScreen : UIScreen {
 			StopCoroutine("FadeDownBlueLight2");
 			StopCoroutine("FadeUpBlueLight2");
 			m_ComboBlueLight.gameObject.SetActive(true);
+			StartCoroutine("StartFadeBlueLight2", m_ComboBlueLight);
 		}
 		else
 		{

@@ -59,7 +59,8 @@ public class PauseMenu : UIScreen {
        }
 
     private IEnumerator DoFadeOutWhite() {
-        yield break;
+        yield return null;
+        MonoSingleton<LegoScreenManager>.Instance.HideScreen(GameEnums.SCREEN.WHITE_FADE.ToRData());
     }
 
     public void OnSettingClicked() {

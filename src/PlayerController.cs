@@ -118,12 +118,10 @@ public class PlayerController : MonoBehaviour
 	public int BestCombo
 	{
 		get { return (m_BestCombo); }
-		// The event carries the best combo from before this assignment, not the new value.
 		set
 		{
-			//send even with previous value
-			Messenger.Broadcast<int>(EventConstants.BEST_COMBO_COUNT_CHANGED, m_BestCombo);
 			m_BestCombo = value;
+			Messenger.Broadcast<int>(EventConstants.BEST_COMBO_COUNT_CHANGED, m_BestCombo);
 		}
 	}
 	

@@ -31,7 +31,7 @@ public class HeroTests : GameTest
 
 	static GameObject HeroPrefab()
 	{
-		GameObject lHero = Node("Tahu", null, false);
+		GameObject lHero = Node(PlayerProfileManager.Instance.GetCurrentHeroRData().m_Name, null, false);
 		lHero.tag = "Player";
 		lHero.layer = LayerConstants.PLAYER;
 		lHero.AddComponent<Rigidbody>().drag = 10;
@@ -43,7 +43,7 @@ public class HeroTests : GameTest
 		Node(b + "head", Node(b + "torso", Node(b + "spine_01", Node(b + "cog", Node(b + "root", lJoints)))));
 		Node(b + "Weapon_R", lJoints);
 		Node(b + "Weapon_L", lJoints);
-		lHero.AddComponent<ToaFXHandler>().m_HeroType = GameEnums.HEROES.TAHU_FIRE;
+		lHero.AddComponent<ToaFXHandler>().m_HeroType = PlayerProfileManager.Instance.GetCurrentHero();
 		GameObject lBody = Node("Body", lHero);
 		lBody.AddComponent<Animator>();
 		AnimationEventHandler lEvents = lBody.AddComponent<AnimationEventHandler>();
@@ -54,17 +54,17 @@ public class HeroTests : GameTest
 		lEvents.m_Mask.gameObject.AddComponent<MeshRenderer>().material = Mat();
 		lEvents.m_Eyes = Node("Eyes", lBody);
 		PlayerController lController = lHero.AddComponent<PlayerController>();
-		lController.m_HeroType = GameEnums.HEROES.TAHU_FIRE;
+		lController.m_HeroType = PlayerProfileManager.Instance.GetCurrentHero();
 		lController.m_ComboToEnergyTable = new List<DEnergyPerComboCount> { new DEnergyPerComboCount { m_RequiredComboCount = 2, m_Energy = 3 } };
 		return lHero;
 	}
 
 	static void Prefabs()
 	{
-		EngineHost.AddAsset("Prefabs/Toas/Tahu", HeroPrefab());
-		GameObject lProtector = Node("Protector_Fire", null, false);
+		EngineHost.AddAsset(PlayerProfileManager.Instance.GetCurrentHeroRData().Path, HeroPrefab());
+		GameObject lProtector = Node(PlayerProfileManager.Instance.GetCurrentProtectorRData().m_Name, null, false);
 		lProtector.AddComponent<ProtectorController>();
-		EngineHost.AddAsset("Prefabs/Protector_Fire", lProtector);
+		EngineHost.AddAsset(PlayerProfileManager.Instance.GetCurrentProtectorRData().Path, lProtector);
 		GameObject lCompass = Node("Compass", null, false);
 		lCompass.AddComponent<NavCompass>();
 		Node("Compass_PartB", lCompass);
@@ -118,10 +118,10 @@ public class HeroTests : GameTest
 	}
 
 	/// <summary>Managers, hero and prefabs preloaded, then the level scene.</summary>
-	void Load(int aMapId = 2)
+	void Load(int aMapId = 2, GameEnums.HEROES aHero = GameEnums.HEROES.TAHU_FIRE)
 	{
 		LaunchManagers();
-		PlayerProfileManager.Instance.SetCurrentHero(GameEnums.HEROES.TAHU_FIRE);
+		PlayerProfileManager.Instance.SetCurrentHero(aHero);
 		PlayerProfileManager.Instance.m_CurrentMapElement = GameEnums.ELEMENTS.FIRE;
 		PlayerProfileManager.Instance.m_CurrentMapId = aMapId;
 		Prefabs();
@@ -145,9 +145,9 @@ public class HeroTests : GameTest
 	}
 
 	/// <summary>Load, then the intro as its clip plays it: hero placed, gameplay view, intro done.</summary>
-	void Intro()
+	void Intro(GameEnums.HEROES aHero = GameEnums.HEROES.TAHU_FIRE)
 	{
-		Load();
+		Load(2, aHero);
 		EngineHost.StepSeconds(0.3f);
 		mHero = EnemyManager.GetCurrentPlayer();
 		mBody = mHero.transform.Find("Body").gameObject;
@@ -297,6 +297,7 @@ public class HeroTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(0, mHero.ComboCount);
 		Assert.Equal(2, mHero.BestCombo);
+		Assert.Equal(2, PlayerProfileManager.Instance.m_BestCombo);
 		Assert.Equal(new[] { 2 }, mHero.GetAverageComboList());
 		Assert.Empty(EngineHost.Errors);
 	}
@@ -347,7 +348,8 @@ public class HeroTests : GameTest
 	[Fact]
 	public void D4_HitsHurtThenKnockOutSixTapsGetTheHeroUp()
 	{
-		Intro();
+		// Gali: the stun effect is asked for the fire hero, whose effects this level does not pool.
+		Intro(GameEnums.HEROES.GALI_WATER);
 		Hear(EventConstants.ON_ENTER_KO, EventConstants.ON_KO_SPASM, EventConstants.ON_EXIT_KO);
 		Vector3 lSource = mHero.transform.position + mHero.transform.forward * 2;
 

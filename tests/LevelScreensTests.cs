@@ -123,6 +123,14 @@ public class LevelScreensTests : GameTest
 		Assert.True(lHud.m_KO_Hud.activeSelf && lHud.m_BossHealth.activeSelf && lHud.m_InLevelLoadingOverlay.activeSelf);
 		Assert.Equal(0.25f, lHud.m_UISliderBossHealth.value);
 		Assert.Same(lHud.m_ScreenCameras[0], lCamera.mHudCamera);
+		List<float> lLights = new List<float>();
+		for (int i = 0; i < 60; i++)
+		{
+			EngineHost.Step();
+			lLights.Add(System.Math.Min(lHud.m_ProtectorBlueLight.alpha, lHud.m_ComboBlueLight.alpha));
+		}
+		Assert.True(lHud.m_ProtectorBlueLight.gameObject.activeSelf && lHud.m_ComboBlueLight.gameObject.activeSelf);
+		Assert.True(lLights.Min() <= 0.5f && lLights.Last() > 0.6f);
 
 		lHud.OnSigMoveClick();
 		lHud.OnProtectorClick();
@@ -149,8 +157,9 @@ public class LevelScreensTests : GameTest
 		PauseMenu lPause = Show<PauseMenu>(GameEnums.SCREEN.PAUSE);
 
 		lPause.OnCameraClicked();
-		EngineHost.Step();
 		Assert.True(Shown(GameEnums.SCREEN.WHITE_FADE));
+		EngineHost.Step();
+		Assert.False(Shown(GameEnums.SCREEN.WHITE_FADE));
 		Assert.False(lPause.m_ScreenCameras[0].enabled);
 		Assert.Single(Directory.GetFiles(EngineHost.SaveFolder, "*.png"));
 		EngineHost.StepSeconds(1.6f);
