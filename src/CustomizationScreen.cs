@@ -83,6 +83,10 @@ public class CustomizationScreen : UIScreen
 	/// </summary>
 	void Start()
 	{
+		GameObject Script = GameObject.Find("Script");
+		HeroSelectorLevel hero = Script.GetComponent<HeroSelectorLevel>();
+		GameObject lCharacter = hero.GetCurrentHero();
+		lCharacter.SetActive(true);
 
 		//Retrieving the reference of the character
 		GameObject lHeroGO = GameObject.Find(PlayerProfileManager.Instance.GetCurrentHeroRData().name);
@@ -90,10 +94,6 @@ public class CustomizationScreen : UIScreen
 		m_CustomizationHandler.LoadAndSetCustomization();
 
 		LoadDefaultCustomization();
-		GameObject Script = GameObject.Find("Script");
-		HeroSelectorLevel hero = Script.GetComponent<HeroSelectorLevel>();
-		GameObject lCharacter = hero.GetCurrentHero();
-		lCharacter.SetActive(true);
 
 		/// Update total pieces label
 		m_TxtTotalPieces.text = PlayerProfileManager.Instance.GetAmountOfUnlockedPiece().ToString() + " / " + PlayerProfileManager.Instance.GetTotalAmountOfPieceToUnlock().ToString();

@@ -90,10 +90,15 @@ public class CustomizationTests : GameTest
 		LaunchManagers();
 		// Tahu's left upper arm can take water, stone and jungle parts (the CSV); stone is won.
 		PlayerProfileManager.Instance.UnlockPart(GameEnums.ELEMENTS.FIRE, PART.LEFT_UPPER_ARM, GameEnums.ELEMENTS.STONE);
-		ApplicationManager.Instance.m_UIToShowInHeroSelector = GameEnums.SCREEN.HERO_SELECTOR.ToRData();
 		CustomizationHandler lHero = BuildHero();
+		// Opened from the region map, which hides the hero selector's hero.
+		GameObject lMap = new GameObject("MapRegion");
+		lMap.SetActive(false);
+		lMap.AddComponent<MapRegion>().ShowProperHero();
 		CustomizationScreen lScreen = Open();
 		Transform lArm = lHero.m_CustoAnchorList[4].m_Anchor;
+
+		Assert.True(lHero.gameObject.activeSelf);
 
 		Assert.Equal("Master_Fire_HighArm_L(Clone)", Only(lArm));
 		Assert.Equal("Master_Fire_FootBack_L(Clone)", Only(lHero.m_CustoAnchorList[0].m_Anchor));
@@ -129,7 +134,7 @@ public class CustomizationTests : GameTest
 
 		FlurryAnalytics.LoggedEvent lEvent = FlurryAnalytics.Instance().Events.Last(e => e.id == "CUSTOMIZATION");
 		Assert.Equal("1", lEvent.parameters["Number of customization piece not original"]);
-		Assert.True(ScreenManager.Instance.ContainsScreen(GameEnums.SCREEN.HERO_SELECTOR.ToRData()));
+		Assert.True(ScreenManager.Instance.ContainsScreen(GameEnums.SCREEN.MAP_REGION.ToRData()));
 		Assert.False(ScreenManager.Instance.ContainsScreen(GameEnums.SCREEN.CUSTOMIZATION.ToRData()));
 		Assert.Null(ApplicationManager.Instance.m_UIToShowInHeroSelector);
 		Assert.Empty(EngineHost.Errors);

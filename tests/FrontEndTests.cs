@@ -433,31 +433,31 @@ public class FrontEndTests : GameTest
 		Assert.False(Shown(S.TERMS_OF_USE));
 	}
 
-	[Fact]
-	public void LoadingScreenPansTheLevelsComicAndEndsAfterFourSeconds()
+	[Theory]
+	[InlineData(GameEnums.ELEMENTS.FIRE, 3, "Fire03", "Fire03", -350, -200)]
+	[InlineData(GameEnums.ELEMENTS.ICE, 5, "IceEndless", "IceEndless", 350, 0)]
+	[InlineData(GameEnums.ELEMENTS.RUINED_CITY, 1, "RuinedCity01", "RuinBridge", 0, 200)]
+	public void LoadingScreenPansTheLevelsComicAndEndsAfterFourSeconds(GameEnums.ELEMENTS aElement, int aLevel, string aComic, string aScene, float aToX, float aToY)
 	{
 		Boot(H.TAHU_FIRE);
-		KenBurnsMapper lMapper = ScriptableObject.CreateInstance<KenBurnsMapper>();
-		lMapper.m_Fire = new List<KenBurnsMapper.TARGET_ANCHOR> { 0, 0, KenBurnsMapper.TARGET_ANCHOR.TOP_RIGHT };
-		EngineHost.AddAsset("Data/KenBurns", lMapper);
 		EngineHost.AddAsset("ScenePreloading/Generic", new GameObject("Generic").AddComponent<PreloaderData>().gameObject);
 		LoadingGeneric lLoading = Root<LoadingGeneric>();
-		lLoading.m_KenBurnsMapper = new RData("Data", "KenBurns", typeof(KenBurnsMapper));
+		lLoading.m_KenBurnsMapper = new RData("Prefabs", "KenBurnsMapper", typeof(KenBurnsMapper));
 		Wire(lLoading, "m_BG");
 		EngineHost.AddAsset(S.LOADING_GENERIC.ToRData().Path, lLoading.gameObject);
 
-		LegoScreenManager.Instance.PlayLevel(GameEnums.ELEMENTS.FIRE, 3);
+		LegoScreenManager.Instance.PlayLevel(aElement, aLevel);
 		EngineHost.Step();
 		UISprite lComic = ((LoadingGeneric)ScreenManager.Instance.GetScreen(S.LOADING_GENERIC.ToRData())).m_BG;
 		EngineHost.StepSeconds(3.8f);
 
-		Assert.Equal("Loading_Comic_Fire03_Atlas", lComic.atlasName);
-		Assert.Equal("Loading_Comic_Fire03_UI", lComic.spriteName);
-		Assert.Equal(new Vector3(-350, -200, 0), lComic.GetComponent<TweenPosition>().to);
+		Assert.Equal("Loading_Comic_" + aComic + "_Atlas", lComic.atlasName);
+		Assert.Equal("Loading_Comic_" + aComic + "_UI", lComic.spriteName);
+		Assert.Equal(new Vector3(aToX, aToY, 0), lComic.GetComponent<TweenPosition>().to);
 		Assert.True(Shown(S.LOADING_GENERIC));
 		EngineHost.StepSeconds(0.4f);
 		Assert.False(Shown(S.LOADING_GENERIC));
-		Assert.Equal("Fire03", Application.loadedLevelName);
+		Assert.Equal(aScene, Application.loadedLevelName);
 		Assert.Empty(EngineHost.Errors);
 	}
 

@@ -218,10 +218,7 @@ public class HeroTests : GameTest
 		Prefabs();
 		LoadingGeneric lLoading = Node("LoadingGENERIC", null, false).AddComponent<LoadingGeneric>();
 		lLoading.m_BG = Node("BG", lLoading.gameObject).AddComponent<UISprite>();
-		KenBurnsMapper lPans = ScriptableObject.CreateInstance<KenBurnsMapper>();
-		lPans.m_Fire = new List<KenBurnsMapper.TARGET_ANCHOR> { KenBurnsMapper.TARGET_ANCHOR.MIDDLE_CENTER };
-		EngineHost.AddAsset("Data/KenBurns", lPans);
-		lLoading.m_KenBurnsMapper = new RData("Data", "KenBurns", typeof(KenBurnsMapper));
+		lLoading.m_KenBurnsMapper = new RData("Prefabs", "KenBurnsMapper", typeof(KenBurnsMapper));
 		EngineHost.AddAsset(GameEnums.SCREEN.LOADING_GENERIC.ToRData().Path, lLoading.gameObject);
 		EngineHost.AddScene("Fire01", Scene);
 
