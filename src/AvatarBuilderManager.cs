@@ -345,7 +345,7 @@ public class AvatarBuilderManager
 				Debug.LogError( "One of the objects to combine does not have a mesh! : " + aAvatarBuilder.mObjectMeshToCombine[j].name );
 			}
 			
-			if( lSkelMesh != null && lSkelMesh.materials != null && lSkelMesh.materials.Length > 0 )
+			if( lSkelMesh != null && lSkelMesh != aAvatarBuilder.mMainSkelRenderer && lSkelMesh.materials != null && lSkelMesh.materials.Length > 0 )
 			{
 				lSkelMesh.materials[0].mainTexture = null;
 				GameObject.Destroy( lSkelMesh.materials[0] );

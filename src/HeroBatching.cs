@@ -315,10 +315,10 @@ public class HeroBatching : MonoBehaviour
 			
 			// Kind of a hack, clearing out references so that we don't have a memory leak. 
 			// Unity is pretty bad at cleaning its own memory, so we do that ourselves if constructing stuff by hand.
-			if (lSkelMesh != null && lSkelMesh.materials != null && lSkelMesh.materials.Length > 0)
+			if (lSkelMesh != null && lSkelMesh != mMainSkelRenderer && lSkelMesh.materials != null && lSkelMesh.materials.Length > 0)
 			{
 				// Reading materials gives instanced copies; the first is emptied and destroyed
-				// here.
+				// here, except the main renderer's, which later takes the atlas.
 				lSkelMesh.materials[0].mainTexture = null;
 				UnityEngine.Object.Destroy(lSkelMesh.materials[0]);
 			}
@@ -574,27 +574,21 @@ public class HeroBatching : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The given object is added first, then leaves directly and inner nodes recursively, so a node
-	/// with children appears before its subtree.
+	/// Adds the given object and every object under it that carries a mesh filter or a skinned
+	/// mesh, depth first; bones and other empty nodes are only searched.
 	/// </summary>
 	void RecursiveAddChildMeshesToCombineList(Transform aParent)
 	{		
-		mObjectMeshToCombine.Add(aParent.gameObject);
+		if (aParent.GetComponent<MeshFilter>() != null || aParent.GetComponent<SkinnedMeshRenderer>() != null)
+		{
+			// we store our object in our array
+			mObjectMeshToCombine.Add(aParent.gameObject);
+		}
 		
 		for(int i = 0; i < aParent.childCount; ++i)
 		{
-			Transform lChild = aParent.GetChild(i);
-			
-			if (lChild.childCount > 0)
-			{
-				// recursive
-				RecursiveAddChildMeshesToCombineList(lChild);
-			}
-			else
-			{
-				// we store our child object in our array
-				mObjectMeshToCombine.Add(lChild.gameObject);
-			}
+			// recursive
+			RecursiveAddChildMeshesToCombineList(aParent.GetChild(i));
 		}
 	}
 }

@@ -139,7 +139,37 @@ public class LookTests : GameTest
 		Assert.Equal(new byte[] { 20, 30, 10 }, new[] { 0, 3, 6 }.Select(i => lPixels[(int)(lMesh.uv[i].y * lAtlas.height) * lAtlas.width + (int)(lMesh.uv[i].x * lAtlas.width)].r));
 		Assert.True(lSword == null && lHelmetPart == null);
 		Assert.True(lBody.gameObject.activeSelf);
+		Assert.False(lBody.sharedMaterial == null);
 		Assert.Equal("Avatar", lAvatar.name);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void HeroBatchingCombinesTheHerosMeshesOntoItsSkeletonWithOneAtlas()
+	{
+		GameObject lHero = new GameObject("Hero");
+		GameObject lRoot = Child(lHero, "Root");
+		GameObject lHand = Child(lRoot, "Hand");
+		BoneWeight lOnRoot = new BoneWeight { boneIndex0 = 0 };
+		SkinnedMeshRenderer lBody = Skin(Child(lHero, "Body"), Tex(10), new[] { lRoot.transform, lHand.transform }, lOnRoot, lOnRoot, lOnRoot);
+		foreach (GameObject lPart in new[] { Child(lHand, "Sword"), Child(lRoot, "Shield") })
+		{
+			lPart.AddComponent<MeshFilter>().mesh = Tri();
+			lPart.AddComponent<MeshRenderer>().material = Mat("Steel");
+			lPart.GetComponent<MeshRenderer>().material.mainTexture = Tex((byte)(lPart.name.Length * 5));
+		}
+
+		lHero.AddComponent<HeroBatching>().ComputeBatching();
+		EngineHost.Step(3);
+
+		Mesh lMesh = lBody.sharedMesh;
+		Texture2D lAtlas = (Texture2D)lBody.sharedMaterial.mainTexture;
+		Color32[] lPixels = lAtlas.GetPixels32();
+		Assert.True(lHero.activeSelf && lBody.gameObject.activeSelf && lBody.sharedMaterial != null);
+		Assert.Equal(9, lMesh.vertices.Length);
+		Assert.Equal(new[] { lRoot.transform, lHand.transform }, lBody.bones);
+		Assert.Equal(new[] { "Hand", "Root", "Root" }, new[] { 0, 3, 6 }.Select(i => lBody.bones[lMesh.boneWeights[i].boneIndex0].name));
+		Assert.Equal(new byte[] { 25, 30, 10 }, new[] { 0, 3, 6 }.Select(i => lPixels[(int)(lMesh.uv[i].y * lAtlas.height) * lAtlas.width + (int)(lMesh.uv[i].x * lAtlas.width)].r));
 		Assert.Empty(EngineHost.Errors);
 	}
 
