@@ -226,8 +226,8 @@ public class CustomizationHandler : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Reloads only the anchors of a single part. Unlike the full load, it does not set the layer,
-	/// track the part or add a MatCapSetter.
+	/// Reloads only the anchors of a single part and puts each new part in the equipped list in
+	/// place of the old one. Unlike the full load, it does not set the layer or add a MatCapSetter.
 	/// </summary>
 	public void UpdateCustomizationPart(GameEnums.CUSTOMIZATION_PART aCurrentSelectedPart, GameObject aSmokePoof = null)
 	{
@@ -264,6 +264,7 @@ public class CustomizationHandler : MonoBehaviour {
 			RData data = new RData("Prefabs/CustomizableParts", heroNameWithMaster + partCustoAnchorList[i].m_PartAppend, typeof(GameObject));
 			GameObject toAttach = Instantiate(data.target) as GameObject;
 			toAttach.transform.SetParentKeepLocalInfo(partCustoAnchorList[i].m_Anchor);
+			mEquippedCustomPartsList[m_CustoAnchorList.IndexOf(partCustoAnchorList[i])] = toAttach;
 
 			// si un smoke poof est en param, on le place
 			if(aSmokePoof != null)

@@ -426,8 +426,10 @@ public class GameEnums
             case ELEMENTS.WATER:
                 return "Water";
 
+            case ELEMENTS.RUINED_CITY:
+                return "RuinedCity";
+
             default:
-                // RUINED_CITY has no name here and returns "ERROR".
                 return "ERROR";
         }
     }

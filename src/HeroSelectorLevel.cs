@@ -160,7 +160,7 @@ public class HeroSelectorLevel : MonoBehaviour
         StopAllCoroutines();
 
         // Moving between slot 0 and slot 5 would cross the whole circle, so the camera tweens one
-        // step past the edge, jumps 360 along x, then finishes the step.
+        // step past the edge, then jumps 360 along x to the same view.
         if (IsExtremeTweenLeft())
         {
             StartCoroutine("StartTweenExtremeLeft");
@@ -178,14 +178,14 @@ public class HeroSelectorLevel : MonoBehaviour
     IEnumerator StartTweenExtremeLeft()
     {
         float halfTweenTime = TWEEN_TIME / 2.0f;
-        // From 0 it goes to 60, jumps to -360, and ends at -300, slot 5.
+        // From 0 it goes to 60, the same view as -300 (slot 5), jumps there, and ends at -300.
         TweenCameraTo(360 - 300, halfTweenTime);
         // The wait is 10% longer than the half tween so the first lerp ends before it is stopped.
         yield return new WaitForSeconds(halfTweenTime * 1.1f);
         StopCoroutine("TweenRotation");
 
         Vector3 pos = Camera.main.transform.localPosition;
-        pos.x = -360;
+        pos.x = -300;
         Camera.main.transform.localPosition = pos;
 
         TweenCameraTo( -300, halfTweenTime);
@@ -195,13 +195,13 @@ public class HeroSelectorLevel : MonoBehaviour
     IEnumerator StartTweenExtremeRight()
     {
         float halfTweenTime = TWEEN_TIME / 2.0f;
-        // From -300 it goes to -360, jumps to 60, and ends at 0, slot 0.
+        // From -300 it goes to -360, the same view as 0 (slot 0), jumps there, and ends at 0.
         TweenCameraTo( -360, halfTweenTime);
         yield return new WaitForSeconds(halfTweenTime * 1.1f);
         StopCoroutine("TweenRotation");
 
         Vector3 pos = Camera.main.transform.localPosition;
-        pos.x = 360-300;
+        pos.x = 0;
         Camera.main.transform.localPosition = pos;
 
         TweenCameraTo(0, halfTweenTime);

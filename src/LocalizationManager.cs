@@ -43,8 +43,8 @@ public class LocalizationManager : MonoSingleton<LocalizationManager>
 	}
 
 	/// <summary>
-	/// Asks the Android default locale; where that call fails, the returned text starts with
-	/// "Error" and names no loc file.
+	/// Asks the Android default locale; where that call fails, as off Android, the engine's system
+	/// language gives the code.
 	/// </summary>
 	public string GetLanguage(){
 		try
@@ -55,9 +55,9 @@ public class LocalizationManager : MonoSingleton<LocalizationManager>
 			string country = localeDefault.Call<string>("getCountry");
 
 			return GetGameLocale(language + "_" + country);
-		} catch (System.Exception ex)
+		} catch (System.Exception)
 		{
-			return "Error" + ex.Message;
+			return GetUnitySystemLanguage();
 		}
 	}
 

@@ -592,9 +592,9 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	/// </summary>
 	private void CheckAndSetDailyEndless()
 	{
-		// The date is concatenated without padding, so 2024-1-15 and 2024-11-5 both give 2024115;
-		// two such days count as the same day.
-		string lCurrentDate = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString();
+		// Month and day take two digits each, so 2024-1-15 gives 20240115 and 2024-11-5 gives
+		// 20241105; a date an older version saved unpadded (2024115) reads as another day, once.
+		string lCurrentDate = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00");
 		
 		if( m_DateLastEndlessCustomization != int.Parse(lCurrentDate) )
 		{
@@ -608,7 +608,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		// and the check runs again next call.
 		if( AllZoneAreDone() && IsBossBeatenWithAllHeroes() )
 		{
-			string lCurrentDate = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString();
+			string lCurrentDate = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00");
 			m_DateLastEndlessCustomization = int.Parse(lCurrentDate);
 			m_IsEndlessDailyDone = false;
 			// Random.Range with ints excludes the upper bound, so the element is

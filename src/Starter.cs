@@ -73,12 +73,18 @@ public class Starter : MonoBehaviour
 					// With no resolver, external entities and DTDs in the fetched XML are not
 					// loaded.
 					doc.XmlResolver = null;
-					doc.LoadXml(urlRequest.text);
-					// Needs a config/language node; if it is missing, SelectSingleNode returns
-					// null and reading InnerText throws.
-					string langCode = doc.SelectSingleNode("config/language").InnerText;
-					Debug.Log("Setting lang to:" + langCode);
-					LocalizationManager.Instance.SetLanguage(langCode);
+					// Malformed XML or a missing config/language node keeps the current language.
+					XmlNode lLanguageNode = null;
+					try {
+						doc.LoadXml(urlRequest.text);
+						lLanguageNode = doc.SelectSingleNode("config/language");
+					} catch (XmlException) {
+					}
+					if (lLanguageNode != null) {
+						string langCode = lLanguageNode.InnerText;
+						Debug.Log("Setting lang to:" + langCode);
+						LocalizationManager.Instance.SetLanguage(langCode);
+					}
 				}else {
 					Debug.Log("XML fetch failed for url:" + xmlUrl);
 				}

@@ -462,6 +462,15 @@ public class FrontEndTests : GameTest
 	}
 
 	[Fact]
+	public void EveryRegionHasTheLevelNameOfItsData()
+	{
+		foreach (GameEnums.ELEMENTS lElement in System.Enum.GetValues(typeof(GameEnums.ELEMENTS)))
+		{
+			Assert.Equal(lElement.ToRData().name, GameEnums.GetLevelName(lElement));
+		}
+	}
+
+	[Fact]
 	public void PreGameLoadingShowsTheHeroSelectorAfterTwoSeconds()
 	{
 		Show(S.LOADING_PREGAME, Root<LoadingPreGame>());

@@ -62,16 +62,19 @@ public class LocalisationTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(true, "fr", "Félicitations !")]
-	[InlineData(false, "en_us", "Congratulations!")]
-	public void WebPlayerSetsTheConfigLanguageBeforeTheFirstScreen(bool aConfigExists, string aCode, string aTitle)
+	[InlineData("<config><language>fr-fr</language></config>", "en-US", "fr", "Félicitations !")]
+	[InlineData(null, "en-US", "en_us", "Congratulations!")]
+	[InlineData(null, "fr-FR", "fr", "Félicitations !")]
+	[InlineData("<config><language>fr-fr</language>", "de-DE", "de", "Herzlichen Glückwunsch!")]
+	[InlineData("<config><lang>fr-fr</lang></config>", "en-US", "en_us", "Congratulations!")]
+	public void WebPlayerSetsTheConfigLanguageBeforeTheFirstScreen(string aConfig, string aLocale, string aCode, string aTitle)
 	{
 		string lXml = Path.Combine(EngineHost.SaveFolder, "config.xml");
-		if (aConfigExists)
+		if (aConfig != null)
 		{
-			File.WriteAllText(lXml, "<config><language>fr-fr</language></config>");
+			File.WriteAllText(lXml, aConfig);
 		}
-		EngineHost.DeviceLocale = "en-US";
+		EngineHost.DeviceLocale = aLocale;
 		EngineHost.PageUrl = "http://example.org/game.html?v=2&config=" + new System.Uri(lXml).AbsoluteUri;
 		GameObject lTitle = new GameObject("TitleScreen");
 		lTitle.AddComponent<UIScreen>();

@@ -151,7 +151,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Only java.util.Locale's getDefault, getLanguage and getCountry exist; anything else throws as a missing Java class or method would.</summary>
+	/// <summary>Only java.util.Locale's getDefault, getLanguage and getCountry exist; anything else throws as a missing Java class or method would. A web player has no Java: there every class throws, as off Android.</summary>
 	public class AndroidJavaObject
 	{
 		internal string m_ClassName;
@@ -182,7 +182,7 @@ namespace UnityEngine
 	{
 		public AndroidJavaClass(string aClassName) : base(aClassName)
 		{
-			if (aClassName != "java.util.Locale")
+			if (aClassName != "java.util.Locale" || Application.isWebPlayer)
 			{
 				throw new Exception("java.lang.ClassNotFoundException: " + aClassName);
 			}
