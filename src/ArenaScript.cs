@@ -56,10 +56,11 @@ public class ArenaScript : MonoBehaviour
             Messenger.Broadcast(EventConstants.ARENA_BEGIN);
             StartCoroutine(SpawnEnemies());
             MonoSingleton<CustomAudioManager>.Instance.PlaySFX("arena start");
-        }
 
-        // The trigger collider is removed on the first contact, so the battle can begin only once.
-        Destroy(gameObject.GetComponent<BoxCollider>());
+            // The trigger collider is removed on the player's first contact, so the battle can
+            // begin only once.
+            Destroy(gameObject.GetComponent<BoxCollider>());
+        }
     }
 
     /// <summary>

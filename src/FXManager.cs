@@ -93,8 +93,11 @@ public class FXManager : MonoSingleton<FXManager> {
 	private PlayingFX PlayFXByRData(RData aRData, Vector3 aPos, Vector3 aOrientation, float aDuration, bool aIsMandatory){
 		GameObject lPooledObject = GetFromPool (aRData);
 		if (lPooledObject != null) {
-			// ENGINE: attach the component you want to the pooled game obj, play it with the requiered parameters
-			PlayingFX lFX = lPooledObject.AddComponent<PlayingFX>();
+			// ENGINE: attach the component you want to the pooled game obj (once: a reused object keeps it), play it with the requiered parameters
+			PlayingFX lFX = lPooledObject.GetComponent<PlayingFX>();
+			if (lFX == null) {
+				lFX = lPooledObject.AddComponent<PlayingFX>();
+			}
 			lFX.Play(aPos, aOrientation, aDuration);
 
 			return lFX;

@@ -84,7 +84,7 @@ public class GameCamera : MonoBehaviour
         // new target is read each frame, so a moving target is still tracked.
         while (timeDone < totalTime)
         {
-            Vector3 targetPos = Vector3.Slerp(startPos, aTarget
+            Vector3 targetPos = Vector3.Lerp(startPos, aTarget
                 .transform.position, timeDone / totalTime);
             SetCamProperties(targetPos);
              timeDone += Time.deltaTime;
@@ -188,9 +188,9 @@ public class GameCamera : MonoBehaviour
     private IEnumerator TweenToGameplayView(
         float aTweenTime)
     {
-        // The blend starts from the stored close-up offset rather than the current one, so an
-        // interrupted tween can jump. Rotation starts from where it is now.
-        Vector3 startOffset = mCloseUpOffset;
+        // The blend starts from the current offset and rotation, so an interrupted tween or a
+        // repeated call does not jump.
+        Vector3 startOffset = mTargetOffset;
         Quaternion startRotation = transform.rotation;
 
         float timeDone = 0.0f;
@@ -225,7 +225,7 @@ public class GameCamera : MonoBehaviour
     private IEnumerator TweenToCloseUpView(
         float aTweenTime)
     {
-        Vector3 startOffset = mGameplayOffset;
+        Vector3 startOffset = mTargetOffset;
         Quaternion startRotation = transform.rotation;
 
         float timeDone = 0.0f;

@@ -282,8 +282,9 @@ public class HUDScreen : UIScreen {
 		{
 			m_ComboLabel.enabled = m_ComboNumberTemp > 0;
 			m_ComboLabel.text = "x"+m_ComboNumberTemp + "";
-			// Started by name, so it can be stopped by name. A new combo count restarts the pulse
-			// from scale 2 while older pulses may still be running.
+			// Started by name, so it can be stopped by name. A new combo count stops the running
+			// pulse and restarts it from scale 2.
+			StopCoroutine("PulseComboNumberSize");
 			StartCoroutine("PulseComboNumberSize");
 		}
 
@@ -558,9 +559,9 @@ public class HUDScreen : UIScreen {
 
 	void SetAlphaLowValue(UISlider aObj, float aValue)
 	{
-		// Below 0.07 the alpha ramps linearly, e.g. 0.05 gives 0.5, so an almost empty gauge fades
-		// in and does not pop. At 0.07 and above it is fully opaque.
-		if(aValue < 0.07)
+		// Below 0.1 the alpha ramps linearly, e.g. 0.05 gives 0.5, so an almost empty gauge fades
+		// in and does not pop. At 0.1 and above it is fully opaque.
+		if(aValue < 0.1)
 		{
 			aObj.alpha = aValue * 10.0f;
 		}
@@ -572,7 +573,7 @@ public class HUDScreen : UIScreen {
 
 	void SetAlphaLowValue(UISprite aObj, float aValue)
 	{
-		if(aValue < 0.07)
+		if(aValue < 0.1)
 		{
 			aObj.alpha = aValue * 10.0f;
 		}
@@ -597,7 +598,7 @@ public class HUDScreen : UIScreen {
 		// once per fill and not on every later change above the threshold.
 		if(m_ComboTemp >= 2 && m_OldComboTemp < 2) // READY FOR ZOOM + FADE OUT
 		{
-			MonoSingleton<CustomAudioManager>.Instance.PlaySFX("level_smFilled_once");
+			MonoSingleton<CustomAudioManager>.Instance.PlaySFX("level_smFilled_twice");
 
 			m_ComboFullBlueAnim.gameObject.SetActive(true);
 			m_ComboFullBlueAnim.transform.localScale = Vector3.one;
@@ -613,7 +614,7 @@ public class HUDScreen : UIScreen {
 		else if(m_ComboTemp >= 1 && m_OldComboTemp < 1) //SHOW HOW TO FOR SIGN MOVE
 		{
 			Messenger.Broadcast(EventConstants.TUTO_SIGNATURE_MOVE);
-			MonoSingleton<CustomAudioManager>.Instance.PlaySFX("level_smFilled_twice");
+			MonoSingleton<CustomAudioManager>.Instance.PlaySFX("level_smFilled_once");
 
 			m_ComboFullBlueAnim.gameObject.SetActive(true);
 			m_ComboFullBlueAnim.transform.localScale = Vector3.one;

@@ -92,12 +92,12 @@ public class PlayerController : MonoBehaviour
 		get { return (mIsInvincible); }
 		// Setting true stops any pending timed removal and keeps the hero invincible until set
 		// false. Setting false does not clear it at once: it restarts the 1 second countdown in
-		// WaitThenRemoveInvincibility. Assigning the current value does nothing, so setting false
-		// while not invincible starts no timer.
+		// WaitThenRemoveInvincibility. Setting false while not invincible does nothing, so it
+		// starts no timer.
 		set 
 		{ 
 			//do nothing in the case of a set from nothing
-			if (mIsInvincible != value)
+			if (value || mIsInvincible)
 			{
 				if (value)
 				{

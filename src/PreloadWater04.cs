@@ -15,7 +15,8 @@ public class PreloadWater04 : PreloaderData
         // The base preload finishes before these objects are requested.
         yield return StartCoroutineAdvanced(base.PreLoad());
 
-        bool preloadFinished = false;
+        nbObjLoaded = 0;
+        bool preloadFinished = (m_ObjectToPool.Count == 0);
 
         // Completion is the callback count reaching the list count, so each request must report
         // back exactly once.

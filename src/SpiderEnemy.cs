@@ -164,6 +164,7 @@ public class SpiderEnemy : BaseAttackableObject
 		mStateMachine.AddStates(ENEMY_STATES.Idle, ENEMY_STATES.Shield_In, ENEMY_STATES.Shield, ENEMY_STATES.Moving, ENEMY_STATES.Knockback, ENEMY_STATES.Attack, ENEMY_STATES.Stunned);
 		mStateMachine.AddState(ENEMY_STATES.Idle, StateMachine.TypeActionState.OnEnter, OnEnterIdle);
 		mStateMachine.AddState(ENEMY_STATES.Idle, StateMachine.TypeActionState.Update, OnUpdateIdle);
+		mStateMachine.AddState(ENEMY_STATES.Idle, StateMachine.TypeActionState.OnExit, OnExitIdle);
 		mStateMachine.AddState(ENEMY_STATES.Moving, StateMachine.TypeActionState.OnEnter, OnEnterMoving);
 		mStateMachine.AddState(ENEMY_STATES.Moving, StateMachine.TypeActionState.Update, OnUpdateMoving);
 		mStateMachine.AddState(ENEMY_STATES.Moving, StateMachine.TypeActionState.OnExit, OnExitMoving);
@@ -315,6 +316,12 @@ public class SpiderEnemy : BaseAttackableObject
 		{
 			mAttackCD -= Time.deltaTime;
 		}
+	}
+
+	private void OnExitIdle()
+	{
+		// A glance belongs to Idle: a stun, knockback, shield or KO must not be cut short by its end.
+		StopCoroutine("RandomizeSmoothLookAt");
 	}
 
 	private IEnumerator RandomizeSmoothLookAt()
@@ -618,9 +625,13 @@ public class SpiderEnemy : BaseAttackableObject
 		{
 			mStateMachine.SMUpdate();
 		}
-		// Enemies that fall below the floor are destroyed rather than pooled.
+		// Enemies that fall below the floor are destroyed rather than pooled; their state and
+		// health bar are released first, as CleanAndPool does.
 		if (base.transform.position.y < -6f)
 		{
+			mStateMachine.SetState(ENEMY_STATES.Idle);
+			mPastille.renderer.enabled = false;
+			PoolManager.Instance.PoolObject(mPastille.gameObject);
 			UnityEngine.Object.Destroy(base.gameObject);
 		}
 	}

@@ -104,9 +104,9 @@ public class ToaFXHandler : MonoBehaviour
 		if( mWeaponL != null )
 		{
 			mWeaponTrailL = FXManager.Instance.GetFromPool(aWantedTrailPrefab);
-			mWeaponTrailL.SetActive(false);
 			if(mWeaponTrailL != null)
 			{
+				mWeaponTrailL.SetActive(false);
 				mWeaponTrailL.transform.parent = mWeaponL;
 				mWeaponTrailL.transform.localPosition = Vector3.zero;
 				mWeaponTrailL.transform.localRotation = Quaternion.Euler(0,0,0);				
@@ -115,9 +115,9 @@ public class ToaFXHandler : MonoBehaviour
 		if( mWeaponR != null )
 		{
 			mWeaponTrailR = FXManager.Instance.GetFromPool(aWantedTrailPrefab);
-			mWeaponTrailR.SetActive(false);
 			if(mWeaponTrailR != null)
 			{
+				mWeaponTrailR.SetActive(false);
 				mWeaponTrailR.transform.parent = mWeaponR;
 				mWeaponTrailR.transform.localPosition = Vector3.zero;
 				mWeaponTrailR.transform.localRotation = Quaternion.Euler(0,180,0);				

@@ -40,7 +40,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
         m_EnnemyKilled = 0;
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         Messenger.RemoveListener(EventConstants.ARENA_LEVEL_COMPLETE, OnArenaLevelComplete);
         Messenger.RemoveListener(EventConstants.TUTO_BASIC_ATTACK, OnTutoBasicAttack);

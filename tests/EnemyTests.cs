@@ -253,6 +253,23 @@ public class EnemyTests : LevelTest
 	}
 
 	[Fact]
+	public void ArenaKeepsItsTriggerForTheHeroWhenAnEnemyCrossesItFirst()
+	{
+		ArenaGate lGate = Gate();
+		ArenaScript lArena = Arena(1, Group(Wave(1)));
+		Spawner(lArena.transform, new Vector3(15f, 0f, 0f));
+		EngineHost.Step();
+
+		lArena.gameObject.SendMessage("OnTriggerEnter", Spawn(new Vector3(10f, 0f, 0f)).GetComponent<Collider>());
+		EngineHost.Step();
+		Assert.NotNull(lArena.GetComponent<BoxCollider>());
+		lArena.gameObject.SendMessage("OnTriggerEnter", HeroCollider);
+		EngineHost.StepSeconds(1f);
+		Assert.Equal(0f, lGate.transform.position.y);
+		Assert.Null(lArena.GetComponent<BoxCollider>());
+	}
+
+	[Fact]
 	public void KnockOutEndsTheEndlessRunWithTheResultScreen()
 	{
 		new GameObject("Endless").AddComponent<EndlessModeHandler>();
@@ -296,6 +313,22 @@ public class EnemyTests : LevelTest
 
 		Assert.True(mHero.IsKO());
 		Assert.Equal("Idle", State(lSpider));
+		Assert.Equal(new Vector3(10f, 0f, 0f), lSpider.transform.position);
+	}
+
+	[Fact]
+	public void StunDuringTheLastGlanceHoldsTheSpiderUntilItEnds()
+	{
+		SpiderEnemy lSpider = Spawn(new Vector3(10f, 0f, 0f));
+		Quaternion lHeading = lSpider.transform.rotation;
+		for (int i = 0; i < 200 && lSpider.transform.rotation.Equals(lHeading); i++)
+		{
+			EngineHost.Step();
+		}
+		lSpider.Stun(2f);
+		EngineHost.StepSeconds(1f);
+
+		Assert.Equal("Stunned", State(lSpider));
 		Assert.Equal(new Vector3(10f, 0f, 0f), lSpider.transform.position);
 	}
 

@@ -379,6 +379,21 @@ public class HeroTests : GameTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
+	[Fact]
+	public void D4_AMoveStartedJustAfterTheHurtKeepsTheHeroInvincible()
+	{
+		Intro(GameEnums.HEROES.GALI_WATER);
+		mHero.ReceiveHit(mHero.transform.position + mHero.transform.forward * 2);
+		mBody.SendMessage("HurtDone");
+		mHero.mSigEnergy = mHero.m_ReqEnergySig1;
+		Messenger.Broadcast(EventConstants.UI_SIGNATURE_BTN_CLICK);
+		Assert.Equal("SPECIAL_ATTACK", State);
+		EngineHost.StepSeconds(1.3f);
+
+		Assert.Equal("SPECIAL_ATTACK", State);
+		Assert.True(mHero.IsInvincible);
+	}
+
 	[Theory]
 	[InlineData("WaitAndGotoMap", "HeroSelector")]
 	[InlineData("WaitAndReplay", "Fire02")]
@@ -449,9 +464,27 @@ public class HeroTests : GameTest
 		EngineHost.StepSeconds(3.1f);
 		Assert.Equal(lPooled, PoolManager.Instance.CountPooled("Fire_SPECIAL_AOE"));
 
+		PlayingFX lFX = FXManager.Instance.PlayHeroFX(FXManager.EHeroFX.SPECIAL_AOE, GameEnums.HEROES.TAHU_FIRE, SPAWN, SPAWN);
+		EngineHost.StepSeconds(2.1f);
+		Assert.Same(lFX.gameObject, FXManager.Instance.PlayHeroFX(FXManager.EHeroFX.SPECIAL_AOE, GameEnums.HEROES.TAHU_FIRE, SPAWN, SPAWN).gameObject);
+		Assert.Single(lFX.gameObject.GetComponents<PlayingFX>());
+
 		Messenger.Broadcast(EventConstants.ARENA_LEVEL_COMPLETE);
 		Assert.Null(lWeapon.Find("Fire_NORMAL_WEAPON_TRAIL(Clone)"));
 		Assert.Equal("Fire_INTRO", FXManager.Instance.GetHeroFXData(FXManager.EHeroFX.INTRO, GameEnums.HEROES.TAHU_FIRE_SPECIAL).name);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void D15_AnUnpooledWeaponTrailStillLeavesTheMoveTrailAndTheIntro()
+	{
+		Load();
+		PoolManager.Instance.RemovePrefabFromPool("Fire_NORMAL_WEAPON_TRAIL", true);
+		EngineHost.StepSeconds(0.3f);
+		mHero = EnemyManager.GetCurrentPlayer();
+
+		Assert.NotNull(mHero.transform.Find("Fire_NORMAL_MOVE_TRAIL(Clone)"));
+		Assert.Equal(SPAWN, mHero.transform.position);
 		Assert.Empty(EngineHost.Errors);
 	}
 
@@ -476,6 +509,11 @@ public class HeroTests : GameTest
 		EngineHost.AddAsset("ScenePreloading/Water04", lWater);
 		RunOnLoader(lWater04.PreLoad());
 		Assert.Equal(2, PoolManager.Instance.CountPooled("Spider"));
+		RunOnLoader(lWater04.UnLoad());
+		RunOnLoader(lWater04.PreLoad());
+		Assert.Equal(2, PoolManager.Instance.CountPooled("Spider"));
+		lWater04.m_ObjectToPool.Clear();
+		RunOnLoader(lWater04.PreLoad());
 		Assert.Empty(EngineHost.Errors);
 	}
 
