@@ -36,7 +36,7 @@ public class AnimateSetFloat : MonoBehaviour
 			// A linear ramp that stops once it reaches max; with 0..1 and duration 1, at 0.5 s the
 			// value is 0.5.
 			if(setFloatValue < minMaxValues.y){
-				setFloatValue = (minMaxValues.y-minMaxValues.x)*((Time.time-restartTime)/duration)+minMaxValues.x;
+				setFloatValue = Mathf.Min((minMaxValues.y-minMaxValues.x)*((Time.time-restartTime)/duration)+minMaxValues.x, minMaxValues.y);
 			}
 		}
 		

@@ -129,7 +129,7 @@ public class AvatarBuilderManager
 		
 		
 		float lTimeCumulatinMeshInfoAndCombineMesh = Time.realtimeSinceStartup;
-		CumulatingMeshInfoAndCombineMesh( aAvatarBuilder );
+		if( !CumulatingMeshInfoAndCombineMesh( aAvatarBuilder ) ) yield break;
 		lTimeCumulatinMeshInfoAndCombineMesh = Time.realtimeSinceStartup - lTimeCumulatinMeshInfoAndCombineMesh;
 		
 		// Each heavy step gets its own frame, so an avatar build takes at least three frames.
@@ -312,7 +312,7 @@ public class AvatarBuilderManager
 						int lIndex = aAvatarBuilder.mAllBonesTransform.FindIndex(
 							delegate( Transform aBone )
 							{
-								return (aBone.name == lSkelMesh.bones[i].name );
+								return (aBone != null && aBone.name == lSkelMesh.bones[i].name );
 							}
 						);
 						
@@ -482,7 +482,7 @@ public class AvatarBuilderManager
 					lBoneWeights[j].boneIndex0 = aAvatarBuilder.mAllBonesTransform.FindIndex(
 						delegate( Transform aBone )
 						{
-							return ( aBone.name == aAvatarBuilder.mInfoList[i].sBoneName );
+							return ( aBone != null && aBone.name == aAvatarBuilder.mInfoList[i].sBoneName );
 						}
 					);
 					
@@ -526,8 +526,8 @@ public class AvatarBuilderManager
 				if( aAvatarBuilder.mObjectMeshToCombine[i].GetComponent<SkinnedMeshRenderer>() != null )
 				{
 					// For a skinned part, its active parent is removed too, taking its own
-					// skeleton with it.
-					if( aAvatarBuilder.mObjectMeshToCombine[i].transform.parent != null && aAvatarBuilder.mObjectMeshToCombine[i].transform.parent.gameObject.activeInHierarchy )
+					// skeleton with it, unless that parent is the main object or under it.
+					if( aAvatarBuilder.mObjectMeshToCombine[i].transform.parent != null && aAvatarBuilder.mObjectMeshToCombine[i].transform.parent.gameObject.activeInHierarchy && !aAvatarBuilder.mObjectMeshToCombine[i].transform.parent.IsChildOf( aAvatarBuilder.mMainObject.transform ) )
 					{
 						GameObject.DestroyImmediate( aAvatarBuilder.mObjectMeshToCombine[i].transform.parent.gameObject );
 					}
@@ -591,7 +591,10 @@ public class AvatarBuilderManager
 		{
 			lTextureToPack[i] = aAvatarBuilder.mInfoList[i].sLinkedTexture;
 			
-			mDebugDump.Add( "Texture size to pack :" + lTextureToPack[i].height );
+			if( aAvatarBuilder.mOutputTimeInformation )
+			{
+				mDebugDump.Add( "Texture size to pack :" + lTextureToPack[i].height );
+			}
 		}
 		
 		// Rects come back in the same order as the inputs, which is what ties them to mInfoList.

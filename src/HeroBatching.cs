@@ -212,8 +212,9 @@ public class HeroBatching : MonoBehaviour
 					
 					if (lProcTexData == null)
 					{
-						// Skipping leaves this slot of mMeshToCombine at its default and adds no
-						// info entry, and the object is not deactivated.
+						// Skipping empties this slot of mMeshToCombine and adds no info entry, and
+						// the object is not deactivated.
+						mMeshToCombine[i].mesh = null;
 						continue;
 					}
 					// Procedural textures cannot be rendered by the atlas creator, so we have to create a new dummy texture2D object which will hold the picture information
@@ -265,7 +266,7 @@ public class HeroBatching : MonoBehaviour
 					}
 					else
 					{
-						int k = mAllBonesTransform.FindIndex(aBone => aBone.name == lSkelMesh.bones[j].name);
+						int k = mAllBonesTransform.FindIndex(aBone => aBone != null && aBone.name == lSkelMesh.bones[j].name);
 												
 						// We index the old bone index versus the new index of the bone in the newly combined mesh
 						lCombinedInfo.mBoneIndexer.Add(j, k);
@@ -290,6 +291,7 @@ public class HeroBatching : MonoBehaviour
 					
 					if (lProcTexData == null)
 					{
+						mMeshToCombine[i].mesh = null;
 						continue;
 					}
 					// Procedural textures cannot be rendered by the atlas creator, so we have to create a new dummy texture2D object which will hold the picture information
@@ -452,7 +454,7 @@ public class HeroBatching : MonoBehaviour
 				{
 					// FindIndex returns -1 when no bone has that name, which is written as the
 					// bone index.
-					lBoneWeightArray[j].boneIndex0 = mAllBonesTransform.FindIndex(aBone => aBone.name == mInfoList[i].mBoneName);
+					lBoneWeightArray[j].boneIndex0 = mAllBonesTransform.FindIndex(aBone => aBone != null && aBone.name == mInfoList[i].mBoneName);
 					lBoneWeightArray[j].weight0 = 1.0f;
 				}
 				
@@ -485,8 +487,9 @@ public class HeroBatching : MonoBehaviour
 			{
 				if (mObjectMeshToCombine[i].GetComponent<SkinnedMeshRenderer>() != null)
 				{
-					// For a skinned child, its active parent is destroyed with it.
-					if (mObjectMeshToCombine[i].transform.parent != null && ((Component)mObjectMeshToCombine[i].transform.parent).gameObject.activeInHierarchy)
+					// For a skinned child, its active parent is destroyed with it, unless that parent
+					// is the hero or one of its bones.
+					if (mObjectMeshToCombine[i].transform.parent != null && ((Component)mObjectMeshToCombine[i].transform.parent).gameObject.activeInHierarchy && !mObjectMeshToCombine[i].transform.parent.IsChildOf(mMainObject.transform))
 					{
 						UnityEngine.Object.DestroyImmediate(((Component)mObjectMeshToCombine[i].transform.parent).gameObject);
 					}
@@ -550,7 +553,10 @@ public class HeroBatching : MonoBehaviour
 		{
 			lAllTextures[i] = mInfoList[i].mLinkedTexture;
 			
-			mDebugDump.Add("Texture size to pack :" + lAllTextures[i].height);
+			if (mOutputTimeInformation)
+			{
+				mDebugDump.Add("Texture size to pack :" + lAllTextures[i].height);
+			}
 		}
 		
 		// Rects come back in the same order as lAllTextures, which follows mInfoList, so index i

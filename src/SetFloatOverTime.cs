@@ -21,9 +21,9 @@ public class SetFloatOverTime : MonoBehaviour {
 	void Update () {
 		if(Time.time >= startTime)
 		{
-			// Not clamped: with range (0,1) and time 1, 2 s in gives 2, so the value keeps growing
-			// past y.
-			float position = ( (Time.time - startTime ) / transitionTime ) * (minMaxRange.y - minMaxRange.x ) + minMaxRange.x;
+			// Stops at y once transitionTime has passed; with range (0,1) and time 1, 0.5 s in gives
+			// 0.5.
+			float position = Mathf.Min( (Time.time - startTime ) / transitionTime, 1f ) * (minMaxRange.y - minMaxRange.x ) + minMaxRange.x;
 			renderer.material.SetFloat(nameOfFloat, position);
 		}
 	}

@@ -34,4 +34,9 @@ public class VertexColorOverTime : MonoBehaviour {
 			mesh.colors = newVertsColor;
 		}
 	}
+	
+	// Frees this renderer's own mesh instance with the object.
+	void OnDestroy() {
+		Destroy(GetComponent<MeshFilter>().mesh);
+	}
 }

@@ -174,6 +174,38 @@ public class LookTests : GameTest
 	}
 
 	[Fact]
+	public void HeroBatchingKeepsTheHeroAndItsBonesAndSkipsAPartItCannotPack()
+	{
+		// Two skinned parts right under the hero, ahead of its skeleton and of a sword in its hand.
+		GameObject lHero = new GameObject("Hero");
+		GameObject lBodyObject = Child(lHero, "Body");
+		GameObject lCapeObject = Child(lHero, "Cape");
+		GameObject lRoot = Child(lHero, "Root");
+		GameObject lHand = Child(lRoot, "Hand");
+		BoneWeight lOnRoot = new BoneWeight { boneIndex0 = 0 };
+		SkinnedMeshRenderer lBody = Skin(lBodyObject, Tex(10), new[] { lRoot.transform, lHand.transform }, lOnRoot, lOnRoot, lOnRoot);
+		// The cape's texture is neither 2D nor procedural, so it is left out of the atlas and the mesh.
+		Skin(lCapeObject, Tex(40), new[] { lHand.transform }, lOnRoot, lOnRoot, lOnRoot).material.mainTexture = new Texture();
+		GameObject lSword = Child(lHand, "Sword");
+		lSword.AddComponent<MeshFilter>().mesh = Tri();
+		lSword.AddComponent<MeshRenderer>().material = Mat("Steel");
+		lSword.GetComponent<MeshRenderer>().material.mainTexture = Tex(25);
+
+		lHero.AddComponent<HeroBatching>().ComputeBatching();
+		EngineHost.Step(3);
+
+		Mesh lMesh = lBody.sharedMesh;
+		Texture2D lAtlas = (Texture2D)lBody.sharedMaterial.mainTexture;
+		Color32[] lPixels = lAtlas.GetPixels32();
+		Assert.False(lHero == null || lRoot == null || lHand == null || lBody == null);
+		Assert.True(lHero.activeSelf && lBody.gameObject.activeSelf);
+		Assert.Equal(6, lMesh.vertices.Length);
+		Assert.Equal(new[] { "Root", "Hand" }, new[] { 0, 3 }.Select(i => lBody.bones[lMesh.boneWeights[i].boneIndex0].name));
+		Assert.Equal(new byte[] { 10, 25 }, new[] { 0, 3 }.Select(i => lPixels[(int)(lMesh.uv[i].y * lAtlas.height) * lAtlas.width + (int)(lMesh.uv[i].x * lAtlas.width)].r));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
 	public void MaterialAndColourAnimatorsFollowSimulatedTime()
 	{
 		Gradient lFade = new Gradient();
@@ -226,6 +258,28 @@ public class LookTests : GameTest
 		Assert.Equal(90f, lFan.transform.rotation.eulerAngles.y, 1);
 		Assert.Equal(1, lIntro.GetComponent<Animation>().playCount);
 		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void AVertexColourEffectFreesItsOwnMeshWithItself()
+	{
+		Gradient lFade = new Gradient();
+		lFade.SetKeys(new[] { Color.white, new Color(1f, 1f, 1f, 0f) }, new[] { 0f, 1f });
+		GameObject lSmoke = new GameObject("Smoke");
+		lSmoke.AddComponent<MeshFilter>().mesh = Tri();
+		Mesh lShared = lSmoke.GetComponent<MeshFilter>().mesh;
+		lShared.colors = Enumerable.Repeat(Color.white, 3).ToArray();
+		lSmoke.AddComponent<VertexColorOverTime>().colorOverLife = lFade;
+		GameObject lPuff = (GameObject)GameObject.Instantiate(lSmoke);
+
+		EngineHost.Step();
+		Mesh lOwn = lPuff.GetComponent<MeshFilter>().mesh;
+		GameObject.Destroy(lPuff);
+		EngineHost.Step();
+
+		Assert.False(lOwn == lShared);
+		Assert.True(lOwn == null);
+		Assert.False(lShared == null);
 	}
 
 	[Fact]

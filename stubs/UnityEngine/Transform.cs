@@ -178,6 +178,19 @@ namespace UnityEngine
 			return Find(aName);
 		}
 
+		/// <summary>True when this transform is the given one or sits anywhere under it.</summary>
+		public bool IsChildOf(Transform aParent)
+		{
+			for (Transform lCheck = this; lCheck is not null; lCheck = lCheck.m_Parent)
+			{
+				if (ReferenceEquals(lCheck, aParent))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
 		/// <summary>Turns the forward axis toward the point, keeping the up axis as close to the given one as possible.</summary>
 		public void LookAt(Vector3 aWorldPosition, Vector3 aWorldUp)
 		{
