@@ -77,13 +77,10 @@ namespace UnityEngine
 				{
 					return;
 				}
-				for (Transform lCheck = value; lCheck is not null; lCheck = lCheck.m_Parent)
+				if (value is not null && value.IsChildOf(this))
 				{
-					if (ReferenceEquals(lCheck, this))
-					{
-						Debug.LogError("Cannot make " + name + " a child of its own descendant.");
-						return;
-					}
+					Debug.LogError("Cannot make " + name + " a child of its own descendant.");
+					return;
 				}
 				Vector3 lPosition = position;
 				Quaternion lRotation = rotation;
