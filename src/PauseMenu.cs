@@ -30,7 +30,7 @@ public class PauseMenu : UIScreen {
     }
         
     public void OnCameraClicked() {     
-        ((Camera)m_ScreenCameras[0]).enabled = false;
+        m_ScreenCameras[0].enabled = false;
         
         MonoSingleton<AnalycticManager>.Instance.IncrementNbScreenShotTaken();
         StartCoroutine(TakePicture());
@@ -55,7 +55,7 @@ public class PauseMenu : UIScreen {
         // enables it again.
         m_CameraButton.isEnabled = false;
 
-        ((Camera)m_ScreenCameras[0]).enabled = true;
+        m_ScreenCameras[0].enabled = true;
        }
 
     private IEnumerator DoFadeOutWhite() {
