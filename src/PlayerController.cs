@@ -804,9 +804,7 @@ public class PlayerController : MonoBehaviour
 		// the fraction grows by 0.5 each second.
 		float lerpIncrementPerSec = (1.0f / (totalDistance / speedPerSec));
 		
-		Vector3 temp = mCurrentAttackCommand.mTarget.transform.position;
-		
-		transform.LookAt(temp, Vector3.up);
+		transform.LookAt(mCurrentAttackCommand.mTarget.transform.position, Vector3.up);
 		
 		//wait to have last frame moves done
 		yield return null;
@@ -847,9 +845,7 @@ public class PlayerController : MonoBehaviour
 			//wounded by enemy shield sound
 			MonoSingleton<CustomAudioManager>.Instance.PlaySFX("shield_wound");
 			
-			Vector3 source = mCurrentAttackCommand.mTarget.position;
-			
-			ReceiveHit(source, true);
+			ReceiveHit(mCurrentAttackCommand.mTarget.position, true);
 		}
 		else
 		{
@@ -1622,8 +1618,7 @@ public class PlayerController : MonoBehaviour
 				float totalDistance 	= Vector3.Distance(target.transform.position, startPos);
 				float lerpIncrementPerSec = (1.0f / (totalDistance / speedPerSec));
 				
-				Vector3 temp = target.transform.position;
-				transform.LookAt(temp, Vector3.up);
+				transform.LookAt(target.transform.position, Vector3.up);
 
 				//wait to have last frame moves done
 				yield return null;

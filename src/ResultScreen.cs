@@ -170,7 +170,6 @@ public class ResultScreen : UIScreen {
     }
 
     private string GetPartName(GameEnums.ELEMENTS aHeroElement, GameEnums.CUSTOMIZATION_PART aPartId) {
-        string name = GameEnums.GetHeroNameByElement(aHeroElement) + "_" + GameEnums.GetCustomizationPartName(aPartId) + "_UI";
-        return name;
+        return GameEnums.GetHeroNameByElement(aHeroElement) + "_" + GameEnums.GetCustomizationPartName(aPartId) + "_UI";
     }
 }
