@@ -258,7 +258,7 @@ public class AnimationEventHandler : MonoBehaviour {
 		for (int i = 0; i < hits.Length; i ++)
 		{
 			// Every collider on the enemy layer within 10 units is taken to carry a SpiderEnemy
-			// component and receives 160 damage.
+			// component; it takes no damage and is knocked back with an intensity of 160.
 			SpiderEnemy spider = hits[i].gameObject.GetComponent<SpiderEnemy>();
 			spider.ReceiveDamage(transform.position, 0, 160, FXManager.EHeroFX.NORMAL_HIT, mPLayerController.m_HeroType);
 		}
@@ -336,7 +336,7 @@ public class AnimationEventHandler : MonoBehaviour {
 	private void HitEnemies(bool aStun)
 	{
 		// The 100-unit radius takes in every enemy within that distance. A stun lasts 5 seconds
-		// and the final slash deals 5 damage.
+		// and the final slash deals no damage, only a knockback of intensity 5.
 		Collider[] hits = Physics.OverlapSphere(transform.position, 100, 1 << LayerConstants.ENEMY);
 		
 		foreach(Collider collider in hits)

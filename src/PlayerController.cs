@@ -445,7 +445,7 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	void OnIdleUpdate()
 	{
-		//get the player to performe signature move if required
+		//activate the golden mask power up once its gauge is full
 		if (mGoldenMaskEnergy >= m_ReqEnergyGoldenMask)
 			ActivatePowerUpMode();
 		
@@ -1051,7 +1051,7 @@ public class PlayerController : MonoBehaviour
 		return (mStateMachine.CompareState(PLAYER_STATE.ATTACKING));
 	}
 	
-	/// True if screen position is hit an clickable object
+	/// A tap attacks the enemy at or near the screen position, else moves the hero there; a hold only moves
 	private void InterractAtScreePos(Vector3 aScreenPos, bool aUpdateMoveOnly= false)
 	{
 		// No input while knocked out, on the result screen or with controls disabled.
@@ -1207,7 +1207,7 @@ public class PlayerController : MonoBehaviour
 		}
 		else
 		{
-			//perform aoe attack from protector at 4 unit behind
+			//perform aoe attack from protector at 4 units to the left
 			Vector3 aoeCenter = transform.position - (transform.right * 4);
 			
 			m_Protector.GetComponent<ProtectorController>().PerformAOEAttack(aoeCenter);

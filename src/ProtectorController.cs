@@ -51,8 +51,8 @@ public class ProtectorController : MonoBehaviour
 
 
     /// <summary>
-    /// Only colliders on the ENEMY layer within a radius of 100 are hit. The shooting event damages
-    /// them, and the leaving event stuns them.
+    /// Only colliders on the ENEMY layer within a radius of 100 are hit. The shooting event knocks
+    /// them back without damage, and the leaving event stuns them.
     /// </summary>
     private void HitEnemies( bool aStun )
     {
