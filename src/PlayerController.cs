@@ -445,7 +445,7 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	void OnIdleUpdate()
 	{
-		//get the player to performe signature move if required
+		//activate the golden mask power up once its gauge is full
 		if (mGoldenMaskEnergy >= m_ReqEnergyGoldenMask)
 			ActivatePowerUpMode();
 		
@@ -804,9 +804,7 @@ public class PlayerController : MonoBehaviour
 		// the fraction grows by 0.5 each second.
 		float lerpIncrementPerSec = (1.0f / (totalDistance / speedPerSec));
 		
-		Vector3 temp = mCurrentAttackCommand.mTarget.transform.position;
-		
-		transform.LookAt(temp, Vector3.up);
+		transform.LookAt(mCurrentAttackCommand.mTarget.transform.position, Vector3.up);
 		
 		//wait to have last frame moves done
 		yield return null;
@@ -847,9 +845,7 @@ public class PlayerController : MonoBehaviour
 			//wounded by enemy shield sound
 			MonoSingleton<CustomAudioManager>.Instance.PlaySFX("shield_wound");
 			
-			Vector3 source = mCurrentAttackCommand.mTarget.position;
-			
-			ReceiveHit(source, true);
+			ReceiveHit(mCurrentAttackCommand.mTarget.position, true);
 		}
 		else
 		{
@@ -1055,7 +1051,7 @@ public class PlayerController : MonoBehaviour
 		return (mStateMachine.CompareState(PLAYER_STATE.ATTACKING));
 	}
 	
-	/// True if screen position is hit an clickable object
+	/// A tap attacks the enemy at or near the screen position, else moves the hero there; a hold only moves
 	private void InterractAtScreePos(Vector3 aScreenPos, bool aUpdateMoveOnly= false)
 	{
 		// No input while knocked out, on the result screen or with controls disabled.
@@ -1211,7 +1207,7 @@ public class PlayerController : MonoBehaviour
 		}
 		else
 		{
-			//perform aoe attack from protector at 4 unit behind
+			//perform aoe attack from protector at 4 units to the left
 			Vector3 aoeCenter = transform.position - (transform.right * 4);
 			
 			m_Protector.GetComponent<ProtectorController>().PerformAOEAttack(aoeCenter);
@@ -1622,8 +1618,7 @@ public class PlayerController : MonoBehaviour
 				float totalDistance 	= Vector3.Distance(target.transform.position, startPos);
 				float lerpIncrementPerSec = (1.0f / (totalDistance / speedPerSec));
 				
-				Vector3 temp = target.transform.position;
-				transform.LookAt(temp, Vector3.up);
+				transform.LookAt(target.transform.position, Vector3.up);
 
 				//wait to have last frame moves done
 				yield return null;
