@@ -172,7 +172,7 @@ public class AvatarBuilderManager
 	{
 		float lDebugTimer = Time.realtimeSinceStartup;
 		
-		aAvatarBuilder.mMainSkelRenderer = (SkinnedMeshRenderer)aAvatarBuilder.mMainObject.GetComponentInChildren<SkinnedMeshRenderer>();
+		aAvatarBuilder.mMainSkelRenderer = aAvatarBuilder.mMainObject.GetComponentInChildren<SkinnedMeshRenderer>();
 		
 		GameObject lRootBone = null;
 		

@@ -164,7 +164,7 @@ public class HeroBatching : MonoBehaviour
 			MeshRenderer 		lMeshRenderer 	= mObjectMeshToCombine[i].GetComponent<MeshRenderer>();
 			SkinnedMeshRenderer	lSkelMesh		= mObjectMeshToCombine[i].GetComponent<SkinnedMeshRenderer>();
 				
-			if (!(bool)lSkelMesh)
+			if (!lSkelMesh)
 			{
 				lSkelMesh = mObjectMeshToCombine[i].GetComponentInChildren<SkinnedMeshRenderer>();
 			}
@@ -204,11 +204,11 @@ public class HeroBatching : MonoBehaviour
 				lCombinedInfo.mBoneName			=	mObjectMeshToCombine[i].transform.parent.name;
 				
 				// We look for the texture on the mesh and try to fetch it as both a common Texture2D AND ProceduralTexture
-				Texture2D	lLinkedTexData = ((Renderer)lMeshRenderer).material.mainTexture as Texture2D;
+				Texture2D	lLinkedTexData = lMeshRenderer.material.mainTexture as Texture2D;
 				// If it is not a texture 2D, we assume it should be a proceduralTexture
 				if (lLinkedTexData == null)
 				{
-					ProceduralTexture lProcTexData = ((Renderer)lMeshRenderer).material.mainTexture as ProceduralTexture;
+					ProceduralTexture lProcTexData = lMeshRenderer.material.mainTexture as ProceduralTexture;
 					
 					if (lProcTexData == null)
 					{
@@ -276,18 +276,18 @@ public class HeroBatching : MonoBehaviour
 				// We do not need the bone name here, since it is a skin mesh, so its vertices are already associated to a single bone mathematically each.
 				lCombinedInfo.mBoneName	= string.Empty;
 				
-				if (((Renderer)lSkelMesh).material.mainTexture == null)
+				if (lSkelMesh.material.mainTexture == null)
 				{
 					Debug.LogError(lSkelMesh.name + " does not have a texture...");
 				}
 
 				// We look for the texture on the mesh and try to fetch it as both a common Texture2D AND ProceduralTexture
-				Texture2D	lLinkedTexData = ((Renderer)lSkelMesh).material.mainTexture as Texture2D;
+				Texture2D	lLinkedTexData = lSkelMesh.material.mainTexture as Texture2D;
 				
 				// If it is not a texture 2D, we assume it should be a proceduralTexture
 				if (lLinkedTexData == null)
 				{
-					ProceduralTexture lProcTexData = ((Renderer)lSkelMesh).material.mainTexture as ProceduralTexture;
+					ProceduralTexture lProcTexData = lSkelMesh.material.mainTexture as ProceduralTexture;
 					
 					if (lProcTexData == null)
 					{
@@ -362,7 +362,7 @@ public class HeroBatching : MonoBehaviour
 				lCombinedInfo.mBoneStartingIndex=0;
 				lCombinedInfo.mBoneName		= mStaticMeshAttachments[i].mBoneToAttachTo;
 				
-				lCombinedInfo.mLinkedTexture	= (Texture2D)((Renderer)lMeshRenderer).material.mainTexture;
+				lCombinedInfo.mLinkedTexture	= (Texture2D)lMeshRenderer.material.mainTexture;
 				
 				lCombinedInfo.mFirstIndex	= VertexCount;		
 				lCombinedInfo.mLastIndex	= VertexCount + lMeshFilter.mesh.vertices.Length;
@@ -475,23 +475,23 @@ public class HeroBatching : MonoBehaviour
 		
 		// Keeps the atlas alive across scene loads since the renderer keeps using it.
 		DontDestroyOnLoad(mResultingAtlas);
-		((Renderer)mMainSkelRenderer).material.mainTexture	= mResultingAtlas;
-		((Renderer)mMainSkelRenderer).material.color = new Color(0.75f, 0.75f, 0.75f, 1.0f);
+		mMainSkelRenderer.material.mainTexture	= mResultingAtlas;
+		mMainSkelRenderer.material.color = new Color(0.75f, 0.75f, 0.75f, 1.0f);
 		mMainSkelRenderer.sharedMesh						= mResultingMesh;
 		mMainSkelRenderer.bones								= mAllBonesTransform.ToArray();
 		
 		for (int i = 0; i < mObjectMeshToCombine.Count; ++i)
 		{
 			// Every combined object but the one holding the main renderer is destroyed.
-			if (mObjectMeshToCombine[i] != ((Component)mMainSkelRenderer).gameObject) 
+			if (mObjectMeshToCombine[i] != mMainSkelRenderer.gameObject) 
 			{
 				if (mObjectMeshToCombine[i].GetComponent<SkinnedMeshRenderer>() != null)
 				{
 					// For a skinned child, its active parent is destroyed with it, unless that parent
 					// is the hero or one of its bones.
-					if (mObjectMeshToCombine[i].transform.parent != null && ((Component)mObjectMeshToCombine[i].transform.parent).gameObject.activeInHierarchy && !mObjectMeshToCombine[i].transform.parent.IsChildOf(mMainObject.transform))
+					if (mObjectMeshToCombine[i].transform.parent != null && mObjectMeshToCombine[i].transform.parent.gameObject.activeInHierarchy && !mObjectMeshToCombine[i].transform.parent.IsChildOf(mMainObject.transform))
 					{
-						UnityEngine.Object.DestroyImmediate(((Component)mObjectMeshToCombine[i].transform.parent).gameObject);
+						UnityEngine.Object.DestroyImmediate(mObjectMeshToCombine[i].transform.parent.gameObject);
 					}
 					else
 					{
@@ -505,7 +505,7 @@ public class HeroBatching : MonoBehaviour
 			}
 		}
 		
-		((Component)mMainSkelRenderer).gameObject.SetActive(true);
+		mMainSkelRenderer.gameObject.SetActive(true);
 		
 		mInfoList.Clear();
 		mAllBonesTransform.Clear();
