@@ -197,7 +197,7 @@ public class AvatarBuilderManager
 		Vector3 lMainRootBonePos = lRootBone.transform.position;
 		Quaternion lMainRootBoneOrientation = lRootBone.transform.rotation;
 		
-		int lBoneStartingIndex = 0;
+		int lVertexStartingIndex = 0;
 		int lSkelBoneStartingIndex = 0;
 		
 		aAvatarBuilder.mAllBonesBindPoses = new List<Matrix4x4>();
@@ -208,7 +208,7 @@ public class AvatarBuilderManager
 		lRootBone.transform.position = new Vector3(0f, 0f, 0f);
 		lRootBone.transform.rotation = Quaternion.identity;
 		
-		int lCombinedMeshInfoIndex = aAvatarBuilder.mStaticMeshAttachments == null ? 0 : aAvatarBuilder.mStaticMeshAttachments.Count;
+		int lStaticAttachmentCount = aAvatarBuilder.mStaticMeshAttachments == null ? 0 : aAvatarBuilder.mStaticMeshAttachments.Count;
 		
 		// The main skinned mesh goes last in the part list, so its vertices come after the other
 		// parts and its renderer later receives the merged mesh.
@@ -216,7 +216,7 @@ public class AvatarBuilderManager
 		
 		// Slots for the static attachments follow the part slots, offset by
 		// mObjectMeshToCombine.Count.
-		aAvatarBuilder.mMeshToCombine = new CombineInstance[ aAvatarBuilder.mObjectMeshToCombine.Count + lCombinedMeshInfoIndex ];
+		aAvatarBuilder.mMeshToCombine = new CombineInstance[ aAvatarBuilder.mObjectMeshToCombine.Count + lStaticAttachmentCount ];
 		aAvatarBuilder.mInfoList = new List<CombinedMeshInfo>();		
 		
 		for(int j = 0; j < aAvatarBuilder.mObjectMeshToCombine.Count; ++j )
@@ -269,14 +269,14 @@ public class AvatarBuilderManager
 				
 				lInfo.sLinkedTexture = (Texture2D)lRenderer.material.mainTexture;
 				
-				lInfo.sFirstIndex = lBoneStartingIndex;
+				lInfo.sFirstIndex = lVertexStartingIndex;
 				// sLastIndex is exclusive; for example, a first part of 300 vertices covers 0 to
 				// 300 and the next part starts at 300.
-				lInfo.sLastIndex = lBoneStartingIndex + lFilter.mesh.vertices.Length;
+				lInfo.sLastIndex = lVertexStartingIndex + lFilter.mesh.vertices.Length;
 				
 				aAvatarBuilder.mInfoList.Add( lInfo );
 				
-				lBoneStartingIndex += lFilter.mesh.vertices.Length;
+				lVertexStartingIndex += lFilter.mesh.vertices.Length;
 			}
 			
 			else if( lSkelMesh != null )
@@ -329,12 +329,12 @@ public class AvatarBuilderManager
 				}
 				lInfo.sLinkedTexture = (Texture2D)lSkelMesh.material.mainTexture;
 				
-				lInfo.sFirstIndex = lBoneStartingIndex;
-				lInfo.sLastIndex = lBoneStartingIndex + lSkelMesh.sharedMesh.vertices.Length;
+				lInfo.sFirstIndex = lVertexStartingIndex;
+				lInfo.sLastIndex = lVertexStartingIndex + lSkelMesh.sharedMesh.vertices.Length;
 				
 				aAvatarBuilder.mInfoList.Add( lInfo );
 				
-				lBoneStartingIndex += lSkelMesh.sharedMesh.vertices.Length;
+				lVertexStartingIndex += lSkelMesh.sharedMesh.vertices.Length;
 				// Bone indices of this part are later assumed to sit at sBoneStartingIndex onward
 				// in the combined mesh, counted over every bone of every earlier skinned part.
 				lSkelBoneStartingIndex += lSkelMesh.bones.Length;
@@ -356,7 +356,7 @@ public class AvatarBuilderManager
 			aAvatarBuilder.mObjectMeshToCombine[j].SetActive( false );			
 		}
 		
-		for( int i = 0; i < lCombinedMeshInfoIndex; ++i )
+		for( int i = 0; i < lStaticAttachmentCount; ++i )
 		{
 			
 			if( !aAvatarBuilder.mStaticMeshAttachments[i].s_GameObject.activeInHierarchy )
@@ -395,11 +395,11 @@ public class AvatarBuilderManager
 				
 				lInfo.sLinkedTexture = (Texture2D)lRenderer.material.mainTexture;
 				
-				lInfo.sFirstIndex = lBoneStartingIndex;
-				lInfo.sLastIndex = lBoneStartingIndex + lFilter.mesh.vertices.Length;
+				lInfo.sFirstIndex = lVertexStartingIndex;
+				lInfo.sLastIndex = lVertexStartingIndex + lFilter.mesh.vertices.Length;
 				
 				aAvatarBuilder.mInfoList.Add( lInfo );
-				lBoneStartingIndex += lFilter.mesh.vertices.Length;
+				lVertexStartingIndex += lFilter.mesh.vertices.Length;
 				
 				if( aAvatarBuilder.mStaticMeshAttachments[i].s_GameObject.activeInHierarchy )
 				{

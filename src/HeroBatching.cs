@@ -171,15 +171,14 @@ public class HeroBatching : MonoBehaviour
 			
 			if (lMeshFilter != null)
 			{
-				// Put Transform data aside and temporarily set the object's transform to Identity
-				Vector3	lStartScale = new Vector3(0.0f, 0.0f, 0.0f);
+				Vector3	lStartPos = new Vector3(0.0f, 0.0f, 0.0f);
 				// Position and scale are divided by the root's local scale, so a root scale of
 				// zero on any axis gives infinite or NaN values.
-				lStartScale.x = mObjectMeshToCombine[i].transform.position.x / mObjectMeshToCombine[i].transform.root.localScale.x;
-				lStartScale.y = mObjectMeshToCombine[i].transform.position.y / mObjectMeshToCombine[i].transform.root.localScale.y;
-				lStartScale.z = mObjectMeshToCombine[i].transform.position.z / mObjectMeshToCombine[i].transform.root.localScale.z;
+				lStartPos.x = mObjectMeshToCombine[i].transform.position.x / mObjectMeshToCombine[i].transform.root.localScale.x;
+				lStartPos.y = mObjectMeshToCombine[i].transform.position.y / mObjectMeshToCombine[i].transform.root.localScale.y;
+				lStartPos.z = mObjectMeshToCombine[i].transform.position.z / mObjectMeshToCombine[i].transform.root.localScale.z;
 				
-				mObjectMeshToCombine[i].transform.position = lStartScale;
+				mObjectMeshToCombine[i].transform.position = lStartPos;
 				
 				Vector3	lScale = new Vector3(0.0f, 0.0f, 0.0f);
 				lScale.x = mObjectMeshToCombine[i].transform.localScale.x / mObjectMeshToCombine[i].transform.root.localScale.x;
@@ -414,7 +413,7 @@ public class HeroBatching : MonoBehaviour
 		BoneWeight[]	lBoneWeightArray 	= mResultingMesh.boneWeights;
 		Vector2[]		lUVs 				= mResultingMesh.uv;
 		
-		float mLocalTime = Time.realtimeSinceStartup;
+		float lStartTime = Time.realtimeSinceStartup;
 		
 		// We iterate each textures:originalmesh we are combining
 		for(int i = 0; i < mInfoList.Count; ++i)
@@ -470,7 +469,7 @@ public class HeroBatching : MonoBehaviour
 		
 		if (mOutputTimeInformation)
 		{
-			Debug.Log("Setting correct UVs and bone weight took " + (int)((Time.realtimeSinceStartup - mLocalTime)*1000.0f) + " MS");
+			Debug.Log("Setting correct UVs and bone weight took " + (int)((Time.realtimeSinceStartup - lStartTime)*1000.0f) + " MS");
 		}
 		
 		// Keeps the atlas alive across scene loads since the renderer keeps using it.
@@ -548,8 +547,8 @@ public class HeroBatching : MonoBehaviour
 		// The rects are stored in the same order as textures sit in the source array. It is using this that we re-associate
 		// the new rects into each mInfoList entry.
 		Texture2D[] lAllTextures = new Texture2D[mInfoList.Count];
-		int lIdx = mInfoList.Count;
-		for (int i = 0; i < lIdx; ++i)
+		int lInfoCount = mInfoList.Count;
+		for (int i = 0; i < lInfoCount; ++i)
 		{
 			lAllTextures[i] = mInfoList[i].mLinkedTexture;
 			
@@ -563,7 +562,7 @@ public class HeroBatching : MonoBehaviour
 		// matches entry i.
 		Rect[] lPackRects = mResultingAtlas.PackTextures(lAllTextures, 0, mMaxAtlasSize, true);
 		
-		for (int i = 0; i < lIdx; ++i)
+		for (int i = 0; i < lInfoCount; ++i)
 		{
 			CombinedMeshInfo lUpdatedInfo = mInfoList[i];
 			lUpdatedInfo.mNewUV = lPackRects[i];
