@@ -34,10 +34,7 @@ public class BlinkScript : MonoBehaviour
 	{
 		StopCoroutine("Blink");
 
-		object[] mParams;
-		mParams = new object[2]{aTotalDuration, aCoolDown};
-
-		StartCoroutine("Blink", mParams);
+		StartCoroutine("Blink", new object[2]{aTotalDuration, aCoolDown});
 	}
 
 	public void StopAndReset()
@@ -49,11 +46,11 @@ public class BlinkScript : MonoBehaviour
 
 	private IEnumerator Blink(object[] aParams)
 	{
-		float mTimeElapsed = (float)aParams[0];
-		float mCoolDownDone = (float)aParams[1];
+		float lTimeLeft = (float)aParams[0];
+		float lCoolDown = (float)aParams[1];
 
 		// Each flash takes the remaining time down by its flash and cool-down waits.
-		while( mTimeElapsed > 0 )
+		while( lTimeLeft > 0 )
 		{
 			for(int i = 0; i < m_TargetRenderers.Count; i++)
 			{
@@ -64,9 +61,9 @@ public class BlinkScript : MonoBehaviour
 
 			ResetColors();
 
-			mTimeElapsed -= 0.05f + mCoolDownDone;
+			lTimeLeft -= 0.05f + lCoolDown;
 
-			yield return new WaitForSeconds(mCoolDownDone);
+			yield return new WaitForSeconds(lCoolDown);
 		}
 	}
 
