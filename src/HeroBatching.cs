@@ -164,22 +164,21 @@ public class HeroBatching : MonoBehaviour
 			MeshRenderer 		lMeshRenderer 	= mObjectMeshToCombine[i].GetComponent<MeshRenderer>();
 			SkinnedMeshRenderer	lSkelMesh		= mObjectMeshToCombine[i].GetComponent<SkinnedMeshRenderer>();
 				
-			if (!(bool)lSkelMesh)
+			if (!lSkelMesh)
 			{
 				lSkelMesh = mObjectMeshToCombine[i].GetComponentInChildren<SkinnedMeshRenderer>();
 			}
 			
 			if (lMeshFilter != null)
 			{
-				// Put Transform data aside and temporarily set the object's transform to Identity
-				Vector3	lStartScale = new Vector3(0.0f, 0.0f, 0.0f);
+				Vector3	lStartPos = new Vector3(0.0f, 0.0f, 0.0f);
 				// Position and scale are divided by the root's local scale, so a root scale of
 				// zero on any axis gives infinite or NaN values.
-				lStartScale.x = mObjectMeshToCombine[i].transform.position.x / mObjectMeshToCombine[i].transform.root.localScale.x;
-				lStartScale.y = mObjectMeshToCombine[i].transform.position.y / mObjectMeshToCombine[i].transform.root.localScale.y;
-				lStartScale.z = mObjectMeshToCombine[i].transform.position.z / mObjectMeshToCombine[i].transform.root.localScale.z;
+				lStartPos.x = mObjectMeshToCombine[i].transform.position.x / mObjectMeshToCombine[i].transform.root.localScale.x;
+				lStartPos.y = mObjectMeshToCombine[i].transform.position.y / mObjectMeshToCombine[i].transform.root.localScale.y;
+				lStartPos.z = mObjectMeshToCombine[i].transform.position.z / mObjectMeshToCombine[i].transform.root.localScale.z;
 				
-				mObjectMeshToCombine[i].transform.position = lStartScale;
+				mObjectMeshToCombine[i].transform.position = lStartPos;
 				
 				Vector3	lScale = new Vector3(0.0f, 0.0f, 0.0f);
 				lScale.x = mObjectMeshToCombine[i].transform.localScale.x / mObjectMeshToCombine[i].transform.root.localScale.x;
@@ -204,11 +203,11 @@ public class HeroBatching : MonoBehaviour
 				lCombinedInfo.mBoneName			=	mObjectMeshToCombine[i].transform.parent.name;
 				
 				// We look for the texture on the mesh and try to fetch it as both a common Texture2D AND ProceduralTexture
-				Texture2D	lLinkedTexData = ((Renderer)lMeshRenderer).material.mainTexture as Texture2D;
+				Texture2D	lLinkedTexData = lMeshRenderer.material.mainTexture as Texture2D;
 				// If it is not a texture 2D, we assume it should be a proceduralTexture
 				if (lLinkedTexData == null)
 				{
-					ProceduralTexture lProcTexData = ((Renderer)lMeshRenderer).material.mainTexture as ProceduralTexture;
+					ProceduralTexture lProcTexData = lMeshRenderer.material.mainTexture as ProceduralTexture;
 					
 					if (lProcTexData == null)
 					{
@@ -276,18 +275,18 @@ public class HeroBatching : MonoBehaviour
 				// We do not need the bone name here, since it is a skin mesh, so its vertices are already associated to a single bone mathematically each.
 				lCombinedInfo.mBoneName	= string.Empty;
 				
-				if (((Renderer)lSkelMesh).material.mainTexture == null)
+				if (lSkelMesh.material.mainTexture == null)
 				{
 					Debug.LogError(lSkelMesh.name + " does not have a texture...");
 				}
 
 				// We look for the texture on the mesh and try to fetch it as both a common Texture2D AND ProceduralTexture
-				Texture2D	lLinkedTexData = ((Renderer)lSkelMesh).material.mainTexture as Texture2D;
+				Texture2D	lLinkedTexData = lSkelMesh.material.mainTexture as Texture2D;
 				
 				// If it is not a texture 2D, we assume it should be a proceduralTexture
 				if (lLinkedTexData == null)
 				{
-					ProceduralTexture lProcTexData = ((Renderer)lSkelMesh).material.mainTexture as ProceduralTexture;
+					ProceduralTexture lProcTexData = lSkelMesh.material.mainTexture as ProceduralTexture;
 					
 					if (lProcTexData == null)
 					{
@@ -362,7 +361,7 @@ public class HeroBatching : MonoBehaviour
 				lCombinedInfo.mBoneStartingIndex=0;
 				lCombinedInfo.mBoneName		= mStaticMeshAttachments[i].mBoneToAttachTo;
 				
-				lCombinedInfo.mLinkedTexture	= (Texture2D)((Renderer)lMeshRenderer).material.mainTexture;
+				lCombinedInfo.mLinkedTexture	= (Texture2D)lMeshRenderer.material.mainTexture;
 				
 				lCombinedInfo.mFirstIndex	= VertexCount;		
 				lCombinedInfo.mLastIndex	= VertexCount + lMeshFilter.mesh.vertices.Length;
@@ -414,7 +413,7 @@ public class HeroBatching : MonoBehaviour
 		BoneWeight[]	lBoneWeightArray 	= mResultingMesh.boneWeights;
 		Vector2[]		lUVs 				= mResultingMesh.uv;
 		
-		float mLocalTime = Time.realtimeSinceStartup;
+		float lStartTime = Time.realtimeSinceStartup;
 		
 		// We iterate each textures:originalmesh we are combining
 		for(int i = 0; i < mInfoList.Count; ++i)
@@ -470,28 +469,28 @@ public class HeroBatching : MonoBehaviour
 		
 		if (mOutputTimeInformation)
 		{
-			Debug.Log("Setting correct UVs and bone weight took " + (int)((Time.realtimeSinceStartup - mLocalTime)*1000.0f) + " MS");
+			Debug.Log("Setting correct UVs and bone weight took " + (int)((Time.realtimeSinceStartup - lStartTime)*1000.0f) + " MS");
 		}
 		
 		// Keeps the atlas alive across scene loads since the renderer keeps using it.
 		DontDestroyOnLoad(mResultingAtlas);
-		((Renderer)mMainSkelRenderer).material.mainTexture	= mResultingAtlas;
-		((Renderer)mMainSkelRenderer).material.color = new Color(0.75f, 0.75f, 0.75f, 1.0f);
+		mMainSkelRenderer.material.mainTexture	= mResultingAtlas;
+		mMainSkelRenderer.material.color = new Color(0.75f, 0.75f, 0.75f, 1.0f);
 		mMainSkelRenderer.sharedMesh						= mResultingMesh;
 		mMainSkelRenderer.bones								= mAllBonesTransform.ToArray();
 		
 		for (int i = 0; i < mObjectMeshToCombine.Count; ++i)
 		{
 			// Every combined object but the one holding the main renderer is destroyed.
-			if (mObjectMeshToCombine[i] != ((Component)mMainSkelRenderer).gameObject) 
+			if (mObjectMeshToCombine[i] != mMainSkelRenderer.gameObject) 
 			{
 				if (mObjectMeshToCombine[i].GetComponent<SkinnedMeshRenderer>() != null)
 				{
 					// For a skinned child, its active parent is destroyed with it, unless that parent
 					// is the hero or one of its bones.
-					if (mObjectMeshToCombine[i].transform.parent != null && ((Component)mObjectMeshToCombine[i].transform.parent).gameObject.activeInHierarchy && !mObjectMeshToCombine[i].transform.parent.IsChildOf(mMainObject.transform))
+					if (mObjectMeshToCombine[i].transform.parent != null && mObjectMeshToCombine[i].transform.parent.gameObject.activeInHierarchy && !mObjectMeshToCombine[i].transform.parent.IsChildOf(mMainObject.transform))
 					{
-						UnityEngine.Object.DestroyImmediate(((Component)mObjectMeshToCombine[i].transform.parent).gameObject);
+						UnityEngine.Object.DestroyImmediate(mObjectMeshToCombine[i].transform.parent.gameObject);
 					}
 					else
 					{
@@ -505,7 +504,7 @@ public class HeroBatching : MonoBehaviour
 			}
 		}
 		
-		((Component)mMainSkelRenderer).gameObject.SetActive(true);
+		mMainSkelRenderer.gameObject.SetActive(true);
 		
 		mInfoList.Clear();
 		mAllBonesTransform.Clear();
@@ -548,8 +547,8 @@ public class HeroBatching : MonoBehaviour
 		// The rects are stored in the same order as textures sit in the source array. It is using this that we re-associate
 		// the new rects into each mInfoList entry.
 		Texture2D[] lAllTextures = new Texture2D[mInfoList.Count];
-		int lIdx = mInfoList.Count;
-		for (int i = 0; i < lIdx; ++i)
+		int lInfoCount = mInfoList.Count;
+		for (int i = 0; i < lInfoCount; ++i)
 		{
 			lAllTextures[i] = mInfoList[i].mLinkedTexture;
 			
@@ -563,7 +562,7 @@ public class HeroBatching : MonoBehaviour
 		// matches entry i.
 		Rect[] lPackRects = mResultingAtlas.PackTextures(lAllTextures, 0, mMaxAtlasSize, true);
 		
-		for (int i = 0; i < lIdx; ++i)
+		for (int i = 0; i < lInfoCount; ++i)
 		{
 			CombinedMeshInfo lUpdatedInfo = mInfoList[i];
 			lUpdatedInfo.mNewUV = lPackRects[i];
