@@ -36,7 +36,7 @@ public class EndWaveFeedback : MonoBehaviour {
 		// phase starts exactly there.
 		while(currentTimeDone < introTime)
 		{
-			transform.position = Vector3.Lerp(mStartPos.position, mStartSlowPos.position, currentTimeDone / (float)introTime);
+			transform.position = Vector3.Lerp(mStartPos.position, mStartSlowPos.position, currentTimeDone / introTime);
 			
 			currentTimeDone += Time.unscaledDeltaTime;
 			yield return null;
@@ -46,7 +46,7 @@ public class EndWaveFeedback : MonoBehaviour {
 		currentTimeDone = 0;
 		while(currentTimeDone < slowTime)
 		{
-			transform.position = Vector3.Lerp(mStartSlowPos.position, mEndSlowPos.position, currentTimeDone / (float)slowTime);
+			transform.position = Vector3.Lerp(mStartSlowPos.position, mEndSlowPos.position, currentTimeDone / slowTime);
 			
 			currentTimeDone += Time.unscaledDeltaTime;
 			yield return null;
@@ -56,7 +56,7 @@ public class EndWaveFeedback : MonoBehaviour {
 		currentTimeDone = 0;
 		while(currentTimeDone < outroTime)
 		{
-			transform.position = Vector3.Lerp(mEndSlowPos.position, mEndPos.position, currentTimeDone / (float)outroTime);
+			transform.position = Vector3.Lerp(mEndSlowPos.position, mEndPos.position, currentTimeDone / outroTime);
 			
 			currentTimeDone += Time.unscaledDeltaTime;
 			yield return null;

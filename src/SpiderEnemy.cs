@@ -368,7 +368,7 @@ public class SpiderEnemy : BaseAttackableObject
 
 	private void OnUpdateMoving()
 	{
-		if ((bool)mWalkSound)
+		if (mWalkSound != null)
 		{
 			// Pauses the looping walk sound while the game is frozen at time scale 0 and resumes
 			// it afterwards.
@@ -452,7 +452,7 @@ public class SpiderEnemy : BaseAttackableObject
 	private void OnExitAttack()
 	{
 		StopCoroutine("AttackPlayer");
-		if ((bool)mAttackChargeFX)
+		if (mAttackChargeFX != null)
 		{
 			MonoSingleton<FXManager>.Instance.AddToPool(mAttackChargeFX.gameObject);
 			mAttackChargeFX = null;
