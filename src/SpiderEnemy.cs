@@ -604,10 +604,10 @@ public class SpiderEnemy : BaseAttackableObject
 		// Only the player layer is checked; a sphere of 2.5 units, 2 units in front, and only the
 		// first player found is hit.
 		int layerMask = 1 << LayerConstants.PLAYER;
-		Collider[] array = Physics.OverlapSphere(base.transform.position + base.transform.forward * 2f, 2.5f, layerMask);
-		if (array.Length > 0)
+		Collider[] hits = Physics.OverlapSphere(base.transform.position + base.transform.forward * 2f, 2.5f, layerMask);
+		if (hits.Length > 0)
 		{
-			array[0].gameObject.GetComponent<PlayerController>().ReceiveHit(base.transform.position, false);
+			hits[0].gameObject.GetComponent<PlayerController>().ReceiveHit(base.transform.position, false);
 		}
 		mStateMachine.SetState(ENEMY_STATES.Idle);
 	}
@@ -677,9 +677,9 @@ public class SpiderEnemy : BaseAttackableObject
 		{
 			mStateMachine.SetState(ENEMY_STATES.Idle);
 		}
-		Vector3 aPosition = base.transform.position;
-		aPosition.y = 0.2f;
-		mTargetedFX = MonoSingleton<FXManager>.Instance.PlaySpiderFX(FXManager.ESpiderFX.TARGETED_BEAM, aPosition, base.transform.forward, 0f);
+		Vector3 beamPos = base.transform.position;
+		beamPos.y = 0.2f;
+		mTargetedFX = MonoSingleton<FXManager>.Instance.PlaySpiderFX(FXManager.ESpiderFX.TARGETED_BEAM, beamPos, base.transform.forward, 0f);
 		return new TargetInfo
 		{
 			mIsShielded = mStateMachine.CompareState(ENEMY_STATES.Shield)
