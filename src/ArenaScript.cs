@@ -34,9 +34,9 @@ public class ArenaScript : MonoBehaviour
         mSpawnerList = new List<EnemySpawner>();
         // Only direct children with an EnemySpawner are collected; this order sets the
         // round-robin.
-        foreach (Transform aChild in transform)
+        foreach (Transform tChild in transform)
         {
-            EnemySpawner tSpawner = aChild.gameObject.GetComponent<EnemySpawner>();
+            EnemySpawner tSpawner = tChild.gameObject.GetComponent<EnemySpawner>();
             if (tSpawner != null)
             {
                 mSpawnerList.Add(tSpawner);
@@ -66,7 +66,7 @@ public class ArenaScript : MonoBehaviour
     /// <summary>
     /// Picks one entry at random, ignoring the spawn counts; an empty list throws.
     /// </summary>
-    RData PickRandomGroup(List<WaveData> aWaveDataList)
+    RData PickRandomEnemy(List<WaveData> aWaveDataList)
     {
         return aWaveDataList[UnityEngine.Random.Range(0, aWaveDataList.Count)].m_EnemyRData;
     }
@@ -93,7 +93,7 @@ public class ArenaScript : MonoBehaviour
                 // runs either way.
                 if (EnemyManager.EnemyCount() < m_MaxEnemyCount)
                 {
-                    RData enemyToSpawn = PickRandomGroup(currentEnemyRDataList);
+                    RData enemyToSpawn = PickRandomEnemy(currentEnemyRDataList);
                     mSpawnerList[mCurrentSpawnerIdx].SpawnEnemy(enemyToSpawn);
                     mCurrentSpawnerIdx++;
                     // Spawners are used in turn, wrapping back to the first.
