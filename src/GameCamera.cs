@@ -84,10 +84,9 @@ public class GameCamera : MonoBehaviour
         // new target is read each frame, so a moving target is still tracked.
         while (timeDone < totalTime)
         {
-            Vector3 targetPos = Vector3.Lerp(startPos, aTarget
-                .transform.position, timeDone / totalTime);
+            Vector3 targetPos = Vector3.Lerp(startPos, aTarget.transform.position, timeDone / totalTime);
             SetCamProperties(targetPos);
-             timeDone += Time.deltaTime;
+            timeDone += Time.deltaTime;
             yield return null;
         }
 
