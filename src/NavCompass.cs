@@ -41,22 +41,22 @@ public class NavCompass : MonoBehaviour
 			yield break;
 		}
 		
-		List<GameObject> tempList = EnemyManager.GetGateList();
+		List<GameObject> gateList = EnemyManager.GetGateList();
 		Vector3 targetGatepos = new Vector3();
 		float currentDist = 100000.0f;
 		
 		// Picks the gate nearest the player at this moment; the first gate sets the starting
 		// distance.
-		for (int i = 0; i < tempList.Count; i++)
+		for (int i = 0; i < gateList.Count; i++)
 		{
 			if (i == 0)
 			{
-				targetGatepos = tempList[i].transform.position;
+				targetGatepos = gateList[i].transform.position;
 				currentDist = Vector3.Distance(mPlayerRef.position, targetGatepos);
 			}
 			else
 			{
-				Vector3 tempPos = tempList[i].transform.position;
+				Vector3 tempPos = gateList[i].transform.position;
 				float tempDist = Vector3.Distance (mPlayerRef.position, tempPos);
 				
 				if (tempDist < currentDist)

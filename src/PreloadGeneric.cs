@@ -27,12 +27,12 @@ public class PreloadGeneric : PreloaderData
         // The RData target must be an FXEnumToRDataMapper.
         mFXEnumToRDataMap = m_FXEnumToRDataMapRef.target as FXEnumToRDataMapper;
 
-        foreach (SpiderFXData temp in mFXEnumToRDataMap.m_SpiderFXData)
+        foreach (SpiderFXData tSpiderFX in mFXEnumToRDataMap.m_SpiderFXData)
         {
             // Entries with a preload count of 0 or less are never requested or counted.
-            if (temp.m_PreloadCount > 0)
+            if (tSpiderFX.m_PreloadCount > 0)
             {
-                PoolManager.Instance.AddPrefabToPool(temp.m_RData, onLoadFinished, temp.m_PreloadCount);
+                PoolManager.Instance.AddPrefabToPool(tSpiderFX.m_RData, onLoadFinished, tSpiderFX.m_PreloadCount);
                 mTotalObjToLoad++;
             }
         }
@@ -72,11 +72,11 @@ public class PreloadGeneric : PreloaderData
 
         }
 
-        foreach (HeroFXData temp in tHeroToPreload)
+        foreach (HeroFXData tHeroFX in tHeroToPreload)
         {
-            if (temp.m_PreloadCount > 0)
+            if (tHeroFX.m_PreloadCount > 0)
             {
-                PoolManager.Instance.AddPrefabToPool(temp.m_RData, onLoadFinished, temp.m_PreloadCount);
+                PoolManager.Instance.AddPrefabToPool(tHeroFX.m_RData, onLoadFinished, tHeroFX.m_PreloadCount);
                 mTotalObjToLoad++;
             }
         }
