@@ -32,8 +32,8 @@ public class EndWaveFeedback : MonoBehaviour {
 		float slowTime = 0.5f;
 		float outroTime = 0.1f;
 		
-		// The loop exits before t reaches 1, so each phase stops short of its end point; the next
-		// phase starts exactly there.
+		// The loop exits before the fraction reaches 1, so each phase stops short of its end
+		// point; the next phase starts exactly there.
 		while(currentTimeDone < introTime)
 		{
 			transform.position = Vector3.Lerp(mStartPos.position, mStartSlowPos.position, currentTimeDone / introTime);

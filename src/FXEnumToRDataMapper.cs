@@ -43,12 +43,12 @@ public class FXEnumToRDataMapper : ScriptableObject
 	}
 	public RData GetHeroFXRData(FXManager.EHeroFX aEnum, GameEnums.HEROES aWantedHero)
 	{
-		string fXName = aEnum.ToString() + aWantedHero.ToString();
+		string fxName = aEnum.ToString() + aWantedHero.ToString();
 		// "_SPECIAL" is stripped so special variants share the base effect's key; removing it from
 		// the joined string also covers a hero name that contains it.
-		fXName = fXName.Replace("_SPECIAL", string.Empty);
+		fxName = fxName.Replace("_SPECIAL", string.Empty);
 
-		return m_HeroDictionary[fXName];
+		return m_HeroDictionary[fxName];
 	}
 
 	/// <summary>
