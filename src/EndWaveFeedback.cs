@@ -32,11 +32,11 @@ public class EndWaveFeedback : MonoBehaviour {
 		float slowTime = 0.5f;
 		float outroTime = 0.1f;
 		
-		// The loop exits before t reaches 1, so each phase stops short of its end point; the next
-		// phase starts exactly there.
+		// The loop exits before the fraction reaches 1, so each phase stops short of its end
+		// point; the next phase starts exactly there.
 		while(currentTimeDone < introTime)
 		{
-			transform.position = Vector3.Lerp(mStartPos.position, mStartSlowPos.position, currentTimeDone / (float)introTime);
+			transform.position = Vector3.Lerp(mStartPos.position, mStartSlowPos.position, currentTimeDone / introTime);
 			
 			currentTimeDone += Time.unscaledDeltaTime;
 			yield return null;
@@ -46,7 +46,7 @@ public class EndWaveFeedback : MonoBehaviour {
 		currentTimeDone = 0;
 		while(currentTimeDone < slowTime)
 		{
-			transform.position = Vector3.Lerp(mStartSlowPos.position, mEndSlowPos.position, currentTimeDone / (float)slowTime);
+			transform.position = Vector3.Lerp(mStartSlowPos.position, mEndSlowPos.position, currentTimeDone / slowTime);
 			
 			currentTimeDone += Time.unscaledDeltaTime;
 			yield return null;
@@ -56,7 +56,7 @@ public class EndWaveFeedback : MonoBehaviour {
 		currentTimeDone = 0;
 		while(currentTimeDone < outroTime)
 		{
-			transform.position = Vector3.Lerp(mEndSlowPos.position, mEndPos.position, currentTimeDone / (float)outroTime);
+			transform.position = Vector3.Lerp(mEndSlowPos.position, mEndPos.position, currentTimeDone / outroTime);
 			
 			currentTimeDone += Time.unscaledDeltaTime;
 			yield return null;
