@@ -53,7 +53,7 @@ public class CustomizationHandler : MonoBehaviour {
 		if (mEquippedCustomPartsList != null)
 			mEquippedCustomPartsList.Clear();
 		mEquippedCustomPartsList = new List<GameObject>();
-		// the PROTECTOR_ELEMENT contains the Element of the THIS customizationHandler
+		// the element of this handler's hero, whose equipped parts are loaded
 		GameEnums.ELEMENTS heroElement = PlayerProfileManager.Instance.GetHeroElement(m_HeroType);
 		for (int i = 0; i < m_CustoAnchorList.Count; i++)
 		{
@@ -182,44 +182,44 @@ public class CustomizationHandler : MonoBehaviour {
 		switch(aPartId)
 		{
 		case GameEnums.CUSTOMIZATION_PART.FOOT:
-			List<CustoAnchor> anchorFootList = new List<CustoAnchor>();
-			anchorFootList.Add(m_CustoAnchorList[0]);
-			anchorFootList.Add(m_CustoAnchorList[1]);
-			anchorFootList.Add(m_CustoAnchorList[2]);
-			anchorFootList.Add(m_CustoAnchorList[3]);
-			return anchorFootList;
+			List<CustoAnchor> anchorList = new List<CustoAnchor>();
+			anchorList.Add(m_CustoAnchorList[0]);
+			anchorList.Add(m_CustoAnchorList[1]);
+			anchorList.Add(m_CustoAnchorList[2]);
+			anchorList.Add(m_CustoAnchorList[3]);
+			return anchorList;
 		case GameEnums.CUSTOMIZATION_PART.LEFT_UPPER_ARM:
-			anchorFootList = new List<CustoAnchor>();
-			anchorFootList.Add(m_CustoAnchorList[4]);
-			return anchorFootList;
+			anchorList = new List<CustoAnchor>();
+			anchorList.Add(m_CustoAnchorList[4]);
+			return anchorList;
 		case GameEnums.CUSTOMIZATION_PART.RIGHT_UPPER_ARM:
-			anchorFootList = new List<CustoAnchor>();
-			anchorFootList.Add(m_CustoAnchorList[5]);
-			return anchorFootList;
+			anchorList = new List<CustoAnchor>();
+			anchorList.Add(m_CustoAnchorList[5]);
+			return anchorList;
 		case GameEnums.CUSTOMIZATION_PART.LEFT_THIGH:
-			anchorFootList = new List<CustoAnchor>();
-			anchorFootList.Add(m_CustoAnchorList[6]);
-			return anchorFootList;
+			anchorList = new List<CustoAnchor>();
+			anchorList.Add(m_CustoAnchorList[6]);
+			return anchorList;
 		case GameEnums.CUSTOMIZATION_PART.RIGHT_THIGH:
-			anchorFootList = new List<CustoAnchor>();
-			anchorFootList.Add(m_CustoAnchorList[7]);
-			return anchorFootList;
+			anchorList = new List<CustoAnchor>();
+			anchorList.Add(m_CustoAnchorList[7]);
+			return anchorList;
 		case GameEnums.CUSTOMIZATION_PART.LEFT_FOREARM:
-			anchorFootList = new List<CustoAnchor>();
-			anchorFootList.Add(m_CustoAnchorList[8]);
-			return anchorFootList;
+			anchorList = new List<CustoAnchor>();
+			anchorList.Add(m_CustoAnchorList[8]);
+			return anchorList;
 		case GameEnums.CUSTOMIZATION_PART.RIGHT_FOREARM:
-			anchorFootList = new List<CustoAnchor>();
-			anchorFootList.Add(m_CustoAnchorList[9]);
-			return anchorFootList;
+			anchorList = new List<CustoAnchor>();
+			anchorList.Add(m_CustoAnchorList[9]);
+			return anchorList;
 		case GameEnums.CUSTOMIZATION_PART.LEFT_LEG:
-			anchorFootList = new List<CustoAnchor>();
-			anchorFootList.Add(m_CustoAnchorList[10]);
-			return anchorFootList;
+			anchorList = new List<CustoAnchor>();
+			anchorList.Add(m_CustoAnchorList[10]);
+			return anchorList;
 		case GameEnums.CUSTOMIZATION_PART.RIGHT_LEG:
-			anchorFootList = new List<CustoAnchor>();
-			anchorFootList.Add(m_CustoAnchorList[11]);
-			return anchorFootList;
+			anchorList = new List<CustoAnchor>();
+			anchorList.Add(m_CustoAnchorList[11]);
+			return anchorList;
 		default:
 			return new List<CustoAnchor>();
 		}

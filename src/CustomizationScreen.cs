@@ -83,8 +83,8 @@ public class CustomizationScreen : UIScreen
 	/// </summary>
 	void Start()
 	{
-		GameObject Script = GameObject.Find("Script");
-		HeroSelectorLevel hero = Script.GetComponent<HeroSelectorLevel>();
+		GameObject lScript = GameObject.Find("Script");
+		HeroSelectorLevel hero = lScript.GetComponent<HeroSelectorLevel>();
 		GameObject lCharacter = hero.GetCurrentHero();
 		lCharacter.SetActive(true);
 
@@ -110,8 +110,8 @@ public class CustomizationScreen : UIScreen
 	private void DoOnePartFromSave(GameEnums.CUSTOMIZATION_PART aPartId)
 	{
 		GameEnums.ELEMENTS lHeroElement = PlayerProfileManager.Instance.GetHeroElement (PlayerProfileManager.Instance.GetCurrentHero ());
-		int aItemId = PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, aPartId);
-		DoOnePart ((GameEnums.ELEMENTS)aItemId, aPartId);
+		int lItemId = PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, aPartId);
+		DoOnePart ((GameEnums.ELEMENTS)lItemId, aPartId);
 	}
 
 	private void LoadDefaultCustomization()
@@ -415,11 +415,11 @@ public class CustomizationScreen : UIScreen
 			typeof(GameObject)
 		);
 
-		GameObject detectedOver = UnityEngine.Object.Instantiate (reference.target) as GameObject;
+		GameObject lPartObject = UnityEngine.Object.Instantiate (reference.target) as GameObject;
 		// Hack to make widgets render for real
-		MoveToLayer(detectedOver.transform, LayerMask.NameToLayer("UI"));
+		MoveToLayer(lPartObject.transform, LayerMask.NameToLayer("UI"));
 		
-		HeroColorable[] colorables = detectedOver.GetComponentsInChildren<HeroColorable>();
+		HeroColorable[] colorables = lPartObject.GetComponentsInChildren<HeroColorable>();
 		
 		foreach (HeroColorable c in colorables)
 		{
@@ -427,7 +427,7 @@ public class CustomizationScreen : UIScreen
 				c.m_WantedColor = PlayerProfileManager.Instance.GetCurrentHero();
 		}
 		
-		return detectedOver;
+		return lPartObject;
 	}
 
 	/// <summary>
@@ -463,17 +463,17 @@ public class CustomizationScreen : UIScreen
 	private int GetNbCustomizationPartNotOriginal()
 	{
 		GameEnums.ELEMENTS lHeroElement = PlayerProfileManager.Instance.GetHeroElement (PlayerProfileManager.Instance.GetCurrentHero ());
-		int HeroId = (int)lHeroElement ;
+		int lHeroElementId = (int)lHeroElement ;
 		int ret = 0;
 
-		ret += (HeroId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.LEFT_FOREARM))? 0 : 1;
-		ret += (HeroId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.LEFT_LEG))	? 0 : 1;
-		ret += (HeroId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.LEFT_THIGH))	 	? 0 : 1;
-		ret += (HeroId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.LEFT_UPPER_ARM))	? 0 : 1;
-		ret += (HeroId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.RIGHT_FOREARM)) ? 0 : 1;
-		ret += (HeroId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.RIGHT_LEG)) 	? 0 : 1;
-		ret += (HeroId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.RIGHT_THIGH))	? 0 : 1;
-		ret += (HeroId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.RIGHT_UPPER_ARM)) ? 0 : 1;
+		ret += (lHeroElementId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.LEFT_FOREARM))? 0 : 1;
+		ret += (lHeroElementId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.LEFT_LEG))	? 0 : 1;
+		ret += (lHeroElementId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.LEFT_THIGH))	 	? 0 : 1;
+		ret += (lHeroElementId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.LEFT_UPPER_ARM))	? 0 : 1;
+		ret += (lHeroElementId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.RIGHT_FOREARM)) ? 0 : 1;
+		ret += (lHeroElementId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.RIGHT_LEG)) 	? 0 : 1;
+		ret += (lHeroElementId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.RIGHT_THIGH))	? 0 : 1;
+		ret += (lHeroElementId == PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, GameEnums.CUSTOMIZATION_PART.RIGHT_UPPER_ARM)) ? 0 : 1;
 
 		return ret;
 	}
@@ -483,11 +483,11 @@ public class CustomizationScreen : UIScreen
 	/// </summary>
 	private void UpdateIcon()
 	{
-		GameEnums.CUSTOMIZATION_PART aPartId = m_CurrentSelectedPart;
+		GameEnums.CUSTOMIZATION_PART lPartId = m_CurrentSelectedPart;
 		GameEnums.ELEMENTS lHeroElement = PlayerProfileManager.Instance.GetHeroElement (PlayerProfileManager.Instance.GetCurrentHero ());
-		int aItemId = PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, m_CurrentSelectedPart);
+		int lItemId = PlayerProfileManager.Instance.GetEquippedPart (lHeroElement, m_CurrentSelectedPart);
 
-		DoOnePart((GameEnums.ELEMENTS)aItemId, m_CurrentSelectedPart, aPartId);
+		DoOnePart((GameEnums.ELEMENTS)lItemId, m_CurrentSelectedPart, lPartId);
 	}
 		
 
@@ -512,21 +512,21 @@ public class CustomizationScreen : UIScreen
 	/// </summary>
 	private void EnableSelectPartBottom(GameEnums.ELEMENTS aTarget)
 	{
-		int lHeroId = (int)aTarget;
+		int lButtonId = (int)aTarget;
         GameObject lInventoryTrack = m_InventoryTrackList[mNbPartAvailableOnCurrentSlot - 1];
 
 		/// Need to take into acount that they are limited content, so the list will get shifted
 		/// Use the size of partavailabilities to know how many to shift 
-		int l_PartAvailability = 0;
+		int l_NbNotUnlockable = 0;
 		List<PartAvailabilityInfo> lPartAvailability = PlayerProfileManager.Instance.GetPartAvailabilityInfo (PlayerProfileManager.Instance.GetCurrentHero (), m_CurrentSelectedPart);
-		for (int i = 0; i < lHeroId; ++i)
+		for (int i = 0; i < lButtonId; ++i)
 		{
 			if(!lPartAvailability[i].mIsUnlockable)
-				l_PartAvailability++;
+				l_NbNotUnlockable++;
 		}
-		lHeroId -= l_PartAvailability;
+		lButtonId -= l_NbNotUnlockable;
 
-        Transform lButtonTransform = lInventoryTrack.transform.FindChildRecursively( (lHeroId+1).ToString());
+        Transform lButtonTransform = lInventoryTrack.transform.FindChildRecursively( (lButtonId+1).ToString());
 
 		Transform lSelectedTransform = lButtonTransform.Find("Selected");
 		Transform lDailyTransform = lButtonTransform.Find("Daily");
@@ -649,9 +649,9 @@ public class CustomizationScreen : UIScreen
 	/// Maps a part to its widget, mirrored left to right. Unknown parts, including COUNT, fall back
 	/// to mLeftForeArm.
 	/// </summary>
-	private GameObject GetUISlotFromPartId(GameEnums.CUSTOMIZATION_PART aPArtId)
+	private GameObject GetUISlotFromPartId(GameEnums.CUSTOMIZATION_PART aPartId)
 	{
-		switch(aPArtId)
+		switch(aPartId)
 		{
 			case GameEnums.CUSTOMIZATION_PART.LEFT_FOREARM:		return mRightForeArm;
 			case GameEnums.CUSTOMIZATION_PART.LEFT_LEG: 			return mRightLeg;
