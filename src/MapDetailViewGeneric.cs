@@ -28,10 +28,10 @@ public class MapDetailViewGeneric : UIScreen
 		{
 			// Level numbers are 1-based. The lock icon shows on locked levels, and only the first
 			// locked one is clickable.
-			bool b = PlayerProfileManager.Instance.IsLevelUnlocked(m_RegionElementId, (i+1));
-			m_ArenaButtons[i].SetActive(!b);
+			bool isUnlocked = PlayerProfileManager.Instance.IsLevelUnlocked(m_RegionElementId, (i+1));
+			m_ArenaButtons[i].SetActive(!isUnlocked);
 
-			if(!b && !foundFirstLevelUnlocked)
+			if(!isUnlocked && !foundFirstLevelUnlocked)
 			{
 				// Keep only the first level unlock to be the only one to be clickable
 				m_ArenaButtons[i].GetComponent<UIButton>().isEnabled = true;
@@ -47,8 +47,8 @@ public class MapDetailViewGeneric : UIScreen
 		for(int i = 0; i < m_ArenaButtonsCompleted.Count; i++)
 		{
 			// Completed markers show whenever IsLevelUnlocked is true for the matching level.
-			bool b = PlayerProfileManager.Instance.IsLevelUnlocked(m_RegionElementId, (i+1));
-			m_ArenaButtonsCompleted[i].SetActive(b);
+			bool isUnlocked = PlayerProfileManager.Instance.IsLevelUnlocked(m_RegionElementId, (i+1));
+			m_ArenaButtonsCompleted[i].SetActive(isUnlocked);
 		}
 
 		// Handle Endless mode
@@ -89,12 +89,11 @@ public class MapDetailViewGeneric : UIScreen
 		{
 			Transform parent = this.gameObject.transform.FindChildRecursively("Level" + (i+1).ToString());
 			Transform dailyImage = parent.FindChild("Daily");
-			bool a = PlayerProfileManager.Instance.ShouldGiveLoot(m_RegionElementId, i+1);
+			bool shouldGiveLoot = PlayerProfileManager.Instance.ShouldGiveLoot(m_RegionElementId, i+1);
 			// The loot marker shows only on the single clickable level, so it requires Awake to
 			// set the button states first.
 			bool active = m_ArenaButtons[i].GetComponent<UIButton>().isEnabled;
-			bool b = a && active;
-			dailyImage.gameObject.SetActive(b);
+			dailyImage.gameObject.SetActive(shouldGiveLoot && active);
 		}
 		
 		// Set the daily endless
@@ -147,8 +146,8 @@ public class MapDetailViewGeneric : UIScreen
 		// Needs a scene object named "Script" carrying HeroSelectorLevel; the current hero model
 		// is hidden behind this screen.
 		GameObject script = GameObject.Find("Script");
-		HeroSelectorLevel aHero = (HeroSelectorLevel)script.GetComponent("HeroSelectorLevel");
-		GameObject mainChar = aHero.GetCurrentHero();
+		HeroSelectorLevel heroSelector = (HeroSelectorLevel)script.GetComponent("HeroSelectorLevel");
+		GameObject mainChar = heroSelector.GetCurrentHero();
 		mainChar.SetActive(false);
 	}
 	
@@ -199,7 +198,7 @@ public class MapDetailViewGeneric : UIScreen
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("MainMenu"));
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("Background"));
 		
-		LegoScreenManager.Instance.PlayLevel((GameEnums.ELEMENTS)m_RegionElementId, 1);
+		LegoScreenManager.Instance.PlayLevel(m_RegionElementId, 1);
 	}
 	
 	public void OnLevel2Click()
@@ -207,7 +206,7 @@ public class MapDetailViewGeneric : UIScreen
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("MainMenu"));
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("Background"));
 		
-		LegoScreenManager.Instance.PlayLevel((GameEnums.ELEMENTS)m_RegionElementId, 2);
+		LegoScreenManager.Instance.PlayLevel(m_RegionElementId, 2);
 	}
 	
 	public void OnLevel3Click()
@@ -215,7 +214,7 @@ public class MapDetailViewGeneric : UIScreen
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("MainMenu"));
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("Background"));
 		
-		LegoScreenManager.Instance.PlayLevel((GameEnums.ELEMENTS)m_RegionElementId, 3);
+		LegoScreenManager.Instance.PlayLevel(m_RegionElementId, 3);
 	}
 	
 	public void OnLevel4Click()
@@ -223,7 +222,7 @@ public class MapDetailViewGeneric : UIScreen
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("MainMenu"));
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("Background"));
 		
-		LegoScreenManager.Instance.PlayLevel((GameEnums.ELEMENTS)m_RegionElementId, 4);
+		LegoScreenManager.Instance.PlayLevel(m_RegionElementId, 4);
 	}
 	
 	public void OnLevel5Click()
@@ -231,7 +230,7 @@ public class MapDetailViewGeneric : UIScreen
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("MainMenu"));
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("Background"));
 		
-		LegoScreenManager.Instance.PlayLevel((GameEnums.ELEMENTS)m_RegionElementId, 5);
+		LegoScreenManager.Instance.PlayLevel(m_RegionElementId, 5);
 	}
 	
 	public void OnEndlessClick()
@@ -248,6 +247,6 @@ public class MapDetailViewGeneric : UIScreen
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("MainMenu"));
 		ScreenManager.Instance.HideScreenLayer(ScreenManager.Instance.GetLayerByName("Background"));
 		
-		LegoScreenManager.Instance.PlayEndless((GameEnums.ELEMENTS)m_RegionElementId);
+		LegoScreenManager.Instance.PlayEndless(m_RegionElementId);
 	}
 }

@@ -166,9 +166,9 @@ public class MapRegion : UIScreen {
         // Expects a scene object named "Script" carrying HeroSelectorLevel; without it this throws
         // on the null reference.
         GameObject heroSelectorLevel = GameObject.Find("Script");
-        HeroSelectorLevel h = heroSelectorLevel.GetComponent<HeroSelectorLevel>();
+        HeroSelectorLevel heroSelector = heroSelectorLevel.GetComponent<HeroSelectorLevel>();
         
-        GameObject currentHero = h.GetCurrentHero();
+        GameObject currentHero = heroSelector.GetCurrentHero();
         currentHero.SetActive(false);
     }
 }
