@@ -42,10 +42,10 @@ public class LoadingGeneric : UIScreenLoading
 		m_BG.ChangeAtlas(atlasName);
 		m_BG.spriteName = spriteName;
 		m_BG.SetDirty();
-		((Component)m_BG).gameObject.SetActive(true);
+		m_BG.gameObject.SetActive(true);
 		
-		((Component)m_BG).gameObject.AddComponent<TweenPosition>();
-		TweenPosition tween = ((Component)m_BG).gameObject.GetComponent<TweenPosition>();
+		m_BG.gameObject.AddComponent<TweenPosition>();
+		TweenPosition tween = m_BG.gameObject.GetComponent<TweenPosition>();
 		tween.duration = 6.0f;
 		tween.from = Vector3.zero;
 		//Logic of Ken Burns effect
@@ -175,22 +175,22 @@ public class LoadingGeneric : UIScreenLoading
 
 			PreloaderData pData = (preloader.target as GameObject).GetComponent<PreloaderData>();
             
-			List<Coroutine> aThingsToLoad = new List<Coroutine>();
+			List<Coroutine> thingsToLoad = new List<Coroutine>();
             
 			foreach (RData data in pData.GetRDataToLoad())
 			{
-				aThingsToLoad.Add(data.Load());
+				thingsToLoad.Add(data.Load());
 
                 // Loads are started in batches and awaited together so at most about
                 // m_LoadFrameLimit run at once.
-                if (aThingsToLoad.Count > m_LoadFrameLimit)
+                if (thingsToLoad.Count > m_LoadFrameLimit)
                 {
-                    yield return MultiRoutine.StartCoroutines(this, aThingsToLoad.ToArray());
-					aThingsToLoad.Clear();
+                    yield return MultiRoutine.StartCoroutines(this, thingsToLoad.ToArray());
+					thingsToLoad.Clear();
                 }
 			}
 			// Flushes the last partial batch, which may be empty.
-			yield return MultiRoutine.StartCoroutines(this, aThingsToLoad.ToArray());
+			yield return MultiRoutine.StartCoroutines(this, thingsToLoad.ToArray());
             
 			yield return StartCoroutine(pData.PreLoad());
 
@@ -220,10 +220,10 @@ public class LoadingGeneric : UIScreenLoading
 		}
 		
 		// Wait so animation is proper timing
-		float aCurrentLoadDuration = Time.realtimeSinceStartup - time;
+		float currentLoadDuration = Time.realtimeSinceStartup - time;
 		// Remaining wait so the whole screen lasts m_TotalTimeLoading; e.g. 1.5 s of loading
 		// leaves 2.5 s.
-		aCurrentLoadDuration = m_TotalTimeLoading - aCurrentLoadDuration;
+		currentLoadDuration = m_TotalTimeLoading - currentLoadDuration;
 		
 		// Get back time normaly
 		TimeScaleManager.Instance.SetTimeScale(1.0f, GameEnums.TIME_SCALE_SETTER.START_LEVEL);
@@ -231,7 +231,7 @@ public class LoadingGeneric : UIScreenLoading
 
 		// WaitForSeconds follows the time scale, so the scale is reset to 1 first; a load longer
 		// than 4 s gives no wait.
-		yield return new WaitForSeconds(Mathf.Max(0.0f, aCurrentLoadDuration));
+		yield return new WaitForSeconds(Mathf.Max(0.0f, currentLoadDuration));
 		
 		EndLoading();
 	}
