@@ -432,11 +432,11 @@ public class HeroSelector2 : FrimaEngine.UIScreen
     {
         // Stepping below 0 wraps to HERO_COUNT - 1, e.g. 0 gives 5.
         m_CurrentHeroSelected = (GameEnums.HEROES)((int)m_CurrentHeroSelected - 1);
-        int mCount = (int)m_CurrentHeroSelected;
-        if(mCount < 0)
+        int mHeroIndex = (int)m_CurrentHeroSelected;
+        if(mHeroIndex < 0)
         {
-            mCount = HERO_COUNT - 1;
+            mHeroIndex = HERO_COUNT - 1;
         }
-        m_CurrentHeroSelected = (GameEnums.HEROES)Mathf.Abs(mCount % HERO_COUNT);
+        m_CurrentHeroSelected = (GameEnums.HEROES)Mathf.Abs(mHeroIndex % HERO_COUNT);
     }
 }

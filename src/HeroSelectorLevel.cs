@@ -73,10 +73,10 @@ public class HeroSelectorLevel : MonoBehaviour
 
         for (int i = 0; i < renderList.Length; i++)
         {
-            ProceduralMaterial test = renderList[i].sharedMaterial as ProceduralMaterial;
-            if (test != null)
+            ProceduralMaterial proceduralMaterial = renderList[i].sharedMaterial as ProceduralMaterial;
+            if (proceduralMaterial != null)
             {
-                test.ClearCache();
+                proceduralMaterial.ClearCache();
             }
         }
     }
@@ -87,10 +87,10 @@ public class HeroSelectorLevel : MonoBehaviour
 
         for (int i = 0; i < renderList.Length; i++)
         {
-            ProceduralMaterial test = renderList[i].sharedMaterial as ProceduralMaterial;
-            if (test != null)
+            ProceduralMaterial proceduralMaterial = renderList[i].sharedMaterial as ProceduralMaterial;
+            if (proceduralMaterial != null)
             {
-                aList.Add(test);
+                aList.Add(proceduralMaterial);
             }
         }
     }

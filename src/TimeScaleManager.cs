@@ -15,9 +15,9 @@ public class TimeScaleManager : MonoSingleton<TimeScaleManager>
     /// to NONE. Example: the tutorial sets 0 at TUTORIAL, and a lower setter cannot resume until
     /// something at TUTORIAL or higher sets 1.0.
     /// </summary>
-    public void SetTimeScale( float aTimeScale, GameEnums.TIME_SCALE_SETTER aSetterPriprity )
+    public void SetTimeScale( float aTimeScale, GameEnums.TIME_SCALE_SETTER aSetterPriority )
     {
-        if( aSetterPriprity >= m_PreviousTimeScalePriority )
+        if( aSetterPriority >= m_PreviousTimeScalePriority )
         {
             Time.timeScale = aTimeScale;
 
@@ -29,7 +29,7 @@ public class TimeScaleManager : MonoSingleton<TimeScaleManager>
             }
             else
             {
-                m_PreviousTimeScalePriority = aSetterPriprity;
+                m_PreviousTimeScalePriority = aSetterPriority;
             }
         }
     }
