@@ -17,7 +17,7 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
 	/// <summary>
 	/// Set once a starter has shown the first screen or played the loaded level.
 	/// </summary>
-	public static bool FoooFoooDone;
+	public static bool StarterDone;
 
 	/// <summary>
 	/// Screens still to show at boot; Starter takes and removes the first one.

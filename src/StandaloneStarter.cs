@@ -33,9 +33,9 @@ public class StandaloneStarter : MonoBehaviour
 		ManagerLauncher.OnManagersLaunched -= ManagerLauncher_OnManagersLaunched;
 		// The shared flag stops the current level from being replayed once a starter has already
 		// run.
-		if( !ApplicationManager.FoooFoooDone )
+		if( !ApplicationManager.StarterDone )
 		{
-			ApplicationManager.FoooFoooDone = true;
+			ApplicationManager.StarterDone = true;
 			LegoScreenManager.Instance.PlayLevelByName_DEBUG_FUNCTION(Application.loadedLevelName);
 		}
 	}

@@ -32,7 +32,7 @@ public class Starter : MonoBehaviour
 		// list throws here.
 		RData lSceneToLoad = GameObject.Find("ApplicationManager").GetComponent<ApplicationManager>().m_SceneToLoad[0];
 		GameObject.Find("ApplicationManager").GetComponent<ApplicationManager>().m_SceneToLoad.RemoveAt(0);
-		ApplicationManager.FoooFoooDone = true;		
+		ApplicationManager.StarterDone = true;		
 
 		// Only the web player reads a language config; other platforms change screen straight
 		// away.

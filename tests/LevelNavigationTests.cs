@@ -25,7 +25,7 @@ public class LevelNavigationTests : GameTest
 		EngineHost.Step(8);
 
 		Assert.Equal(2, lBuilds);
-		Assert.True(ApplicationManager.FoooFoooDone);
+		Assert.True(ApplicationManager.StarterDone);
 		Assert.NotNull(GameObject.Find("ApplicationManager").GetComponent<ApplicationManager>());
 		Assert.True(ScreenManager.Instance.ContainsScreen(GameEnums.SCREEN.LOADING_GENERIC.ToRData()));
 		Assert.Equal("Tahu", PlayerProfileManager.Instance.GetCurrentHeroRData().name);

@@ -15,7 +15,7 @@ public class StartTests : GameTest
 		EngineHost.Step(3);
 
 		Assert.True(ManagerLauncher.Instance.IsInit);
-		Assert.True(ApplicationManager.FoooFoooDone);
+		Assert.True(ApplicationManager.StarterDone);
 		Assert.True(ScreenManager.Instance.ContainsScreen(GameEnums.SCREEN.TITLE_SCREEN.ToRData()));
 		Assert.Equal(new[] { GameEnums.SCREEN.SETTING.ToRData() }, lApplication.m_SceneToLoad);
 		Assert.Same(lApplication, ApplicationManager.Instance);

@@ -11,7 +11,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		EngineHost.Reset();
-		ApplicationManager.FoooFoooDone = false;
+		ApplicationManager.StarterDone = false;
 	}
 
 	public virtual void Dispose()
