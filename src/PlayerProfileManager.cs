@@ -450,66 +450,66 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		}
 	}
 
-	private void OnSave(BinaryWriter aWeiter)
+	private void OnSave(BinaryWriter aWriter)
 	{
-		OptzSerializer<int>.Write( aWeiter, m_SaveVersionId );
+		OptzSerializer<int>.Write( aWriter, m_SaveVersionId );
 
-		OptzSerializer<float>.Write(aWeiter, m_MusicVolume);
-		OptzSerializer<float>.Write(aWeiter, m_SoundVolume);
-		OptzSerializer<int>.Write(aWeiter, ((int)m_CurrentHero));
-		OptzSerializer<int>.Write(aWeiter, m_FireProgression);
-		OptzSerializer<int>.Write(aWeiter, m_WaterProgression);
-		OptzSerializer<int>.Write(aWeiter, m_IceProgression);
-		OptzSerializer<int>.Write(aWeiter, m_JungleProgression);
-		OptzSerializer<int>.Write(aWeiter, m_StoneProgression);
-		OptzSerializer<int>.Write(aWeiter, m_EarthProgression);
-		OptzSerializer<int>.Write(aWeiter, m_RuinedCityProgression);
+		OptzSerializer<float>.Write(aWriter, m_MusicVolume);
+		OptzSerializer<float>.Write(aWriter, m_SoundVolume);
+		OptzSerializer<int>.Write(aWriter, ((int)m_CurrentHero));
+		OptzSerializer<int>.Write(aWriter, m_FireProgression);
+		OptzSerializer<int>.Write(aWriter, m_WaterProgression);
+		OptzSerializer<int>.Write(aWriter, m_IceProgression);
+		OptzSerializer<int>.Write(aWriter, m_JungleProgression);
+		OptzSerializer<int>.Write(aWriter, m_StoneProgression);
+		OptzSerializer<int>.Write(aWriter, m_EarthProgression);
+		OptzSerializer<int>.Write(aWriter, m_RuinedCityProgression);
 
-		WriteHighScore(aWeiter);
-		WriteShouldGiveLoot( aWeiter );
-		WriteCustomization(aWeiter);
-		WriteUnlockedCustomization(aWeiter);
-		WriteSeenTutorial(aWeiter);
-		WriteLockedCustomization(aWeiter);
-		WriteBossKillInfo( aWeiter );
-		OptzSerializer<int>.Write( aWeiter, m_DateLastEndlessCustomization );
-		OptzSerializer<int>.Write( aWeiter, m_CurrentEndlessElement );
-		OptzSerializer<bool>.Write( aWeiter, m_IsEndlessDailyDone );
+		WriteHighScore(aWriter);
+		WriteShouldGiveLoot( aWriter );
+		WriteCustomization(aWriter);
+		WriteUnlockedCustomization(aWriter);
+		WriteSeenTutorial(aWriter);
+		WriteLockedCustomization(aWriter);
+		WriteBossKillInfo( aWriter );
+		OptzSerializer<int>.Write( aWriter, m_DateLastEndlessCustomization );
+		OptzSerializer<int>.Write( aWriter, m_CurrentEndlessElement );
+		OptzSerializer<bool>.Write( aWriter, m_IsEndlessDailyDone );
 	}
 
-	private void WriteHighScore(BinaryWriter aWeiter)
+	private void WriteHighScore(BinaryWriter aWriter)
 	{
 		for ( int l_i = 0 ; l_i < 7 ; l_i++ )
 		{
 			for ( int l_j = 0 ; l_j < 6 ; l_j++ )
 			{
-				OptzSerializer<int>.Write(aWeiter, m_HighScoreData[l_i,l_j].mBestCombo);
-				OptzSerializer<int>.Write(aWeiter, m_HighScoreData[l_i,l_j].mBestScore);
+				OptzSerializer<int>.Write(aWriter, m_HighScoreData[l_i,l_j].mBestCombo);
+				OptzSerializer<int>.Write(aWriter, m_HighScoreData[l_i,l_j].mBestScore);
 			}
 		}
 	}
 
-	private void WriteCustomization( BinaryWriter aWeiter)
+	private void WriteCustomization( BinaryWriter aWriter)
 	{
 		for ( int lHeroElement = 0 ; lHeroElement < ELEMENT_COUNT ; ++lHeroElement )
 		{
 			for ( int lPart = 0 ; lPart < 9 ; ++lPart )
 			{
-				OptzSerializer<int>.Write( aWeiter, m_CustomizationParts[lHeroElement,lPart] );
+				OptzSerializer<int>.Write( aWriter, m_CustomizationParts[lHeroElement,lPart] );
 			}
 		}
 	}
-	private void WriteShouldGiveLoot( BinaryWriter aWeiter )
+	private void WriteShouldGiveLoot( BinaryWriter aWriter )
 	{
 		for ( int lElement = 0 ; lElement < ELEMENT_COUNT + 1 ; ++lElement )
 		{
 			for ( int lLevel = 0 ; lLevel < 5 ; ++lLevel )
 			{
-				OptzSerializer<bool>.Write( aWeiter, m_ShouldGiveLootOnThisLevel[lElement,lLevel] );
+				OptzSerializer<bool>.Write( aWriter, m_ShouldGiveLootOnThisLevel[lElement,lLevel] );
 			}
 		}
 	}
-	private void WriteUnlockedCustomization( BinaryWriter aWeiter )
+	private void WriteUnlockedCustomization( BinaryWriter aWriter )
 	{
 		int lIdx = 0;
 		for ( int lHeroElement = 0 ; lHeroElement < ELEMENT_COUNT ; ++lHeroElement )
@@ -519,38 +519,38 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 				for ( int lPart = 0 ; lPart < ELEMENT_COUNT; lPart++  )
 				{
 					lIdx = GetUnlockedCustoIndex(lHeroElement,lSlot,lPart);
-					OptzSerializer<bool>.Write( aWeiter, m_CustomizationPartsUnlocked[lIdx].mIsUnlocked );
-					OptzSerializer<bool>.Write( aWeiter, m_CustomizationPartsUnlocked[lIdx].mIsUnlockable );
-					OptzSerializer<bool>.Write( aWeiter, m_CustomizationPartsUnlocked[lIdx].mPartSeen );
+					OptzSerializer<bool>.Write( aWriter, m_CustomizationPartsUnlocked[lIdx].mIsUnlocked );
+					OptzSerializer<bool>.Write( aWriter, m_CustomizationPartsUnlocked[lIdx].mIsUnlockable );
+					OptzSerializer<bool>.Write( aWriter, m_CustomizationPartsUnlocked[lIdx].mPartSeen );
 				}
 			}
 		}
 	}
-	private void WriteSeenTutorial( BinaryWriter aWeiter)
+	private void WriteSeenTutorial( BinaryWriter aWriter)
 	{
 		for ( int l_i = 0 ; l_i < 6 ; l_i++ )
 		{
-			OptzSerializer<bool>.Write( aWeiter, m_TutorialSeen[l_i] );
+			OptzSerializer<bool>.Write( aWriter, m_TutorialSeen[l_i] );
 		}
 	}
-	private void WriteLockedCustomization( BinaryWriter aWeiter )
+	private void WriteLockedCustomization( BinaryWriter aWriter )
 	{
 		// Refreshed from the list so the count written always matches the entries after it.
 		m_LockedCustomizationPartsCount = m_CustomizationPartsLocked.Count;
-		OptzSerializer<int>.Write( aWeiter, m_LockedCustomizationPartsCount );
+		OptzSerializer<int>.Write( aWriter, m_LockedCustomizationPartsCount );
 
 		for ( int lPart = 0 ; lPart < m_CustomizationPartsLocked.Count ; lPart++ )
 		{
-			OptzSerializer<int>.Write( aWeiter, m_CustomizationPartsLocked[lPart] );
+			OptzSerializer<int>.Write( aWriter, m_CustomizationPartsLocked[lPart] );
 		}
 	}
 
-	private void WriteBossKillInfo( BinaryWriter aWeiter )
+	private void WriteBossKillInfo( BinaryWriter aWriter )
 	{
 		for ( int lHeroElement = 0 ; lHeroElement < ELEMENT_COUNT ; ++lHeroElement )
 		{
-			OptzSerializer<bool>.Write( aWeiter, m_BossKillHeroInfo[lHeroElement].mHasKilledLordSpider );
-			OptzSerializer<bool>.Write( aWeiter, m_BossKillHeroInfo[lHeroElement].mHasSeenLordSpiderToken );
+			OptzSerializer<bool>.Write( aWriter, m_BossKillHeroInfo[lHeroElement].mHasKilledLordSpider );
+			OptzSerializer<bool>.Write( aWriter, m_BossKillHeroInfo[lHeroElement].mHasSeenLordSpiderToken );
 		}
 	}
 
