@@ -223,14 +223,14 @@ public class AnalycticManager : MonoSingleton<AnalycticManager> {
 		int lSecond = (int)Mathf.Floor (lTimeElapsed % 60.0f) / 10 * 10;
     
     	string lMinuteString = lMinute.ToString ();
-    	string lSecondString = Mathf.RoundToInt ((float)lSecond).ToString ();
+    	string lSecondString = Mathf.RoundToInt (lSecond).ToString ();
 
     	if (lMinute < 10) {
       		lMinuteString = "0" + lMinute.ToString ();
     	}
 
     	if (lSecond < 10) {
-      		lSecondString = "0" + Mathf.RoundToInt ((float)lSecond).ToString ();
+      		lSecondString = "0" + Mathf.RoundToInt (lSecond).ToString ();
     	}
 
     	return lMinuteString + ":" + lSecondString;
