@@ -872,7 +872,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	{
 		List<PartAvailabilityInfo> lPartAvailabilityInfo = new List<PartAvailabilityInfo>();
 
-		for ( int lNbPart = 0 ; lNbPart < 6 ; lNbPart++ )
+		for ( int lNbPart = 0 ; lNbPart < ELEMENT_COUNT ; lNbPart++ )
 		{
 			PartAvailabilityInfo lInfos = new PartAvailabilityInfo();
 			int lIdx = GetUnlockedCustoIndex((int)GetHeroElement(aHero),(int)aPart,lNbPart);
