@@ -404,9 +404,9 @@ public class GameEnums
         }
     }
 
-    public static string GetLevelName(ELEMENTS m_RegionElementId)
+    public static string GetLevelName(ELEMENTS aRegionElementId)
     {
-        switch (m_RegionElementId)
+        switch (aRegionElementId)
         {
             case ELEMENTS.EARTH:
                 return "Earth";
