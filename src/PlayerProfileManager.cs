@@ -1218,14 +1218,12 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	//this would be gold mask
 	public bool AllZoneAreDone()
 	{
-        bool lZoneUnlocked = 
-		PlayerProfileManager.Instance.IsLevelUnlocked( GameEnums.ELEMENTS.EARTH , GameEnums.GetHighestMapLevel( GameEnums.ELEMENTS.EARTH) ) &&
+        return PlayerProfileManager.Instance.IsLevelUnlocked( GameEnums.ELEMENTS.EARTH , GameEnums.GetHighestMapLevel( GameEnums.ELEMENTS.EARTH) ) &&
 			PlayerProfileManager.Instance.IsLevelUnlocked( GameEnums.ELEMENTS.FIRE , GameEnums.GetHighestMapLevel( GameEnums.ELEMENTS.FIRE ) ) &&
 			PlayerProfileManager.Instance.IsLevelUnlocked( GameEnums.ELEMENTS.ICE , GameEnums.GetHighestMapLevel( GameEnums.ELEMENTS.ICE ) ) &&
 			PlayerProfileManager.Instance.IsLevelUnlocked( GameEnums.ELEMENTS.JUNGLE , GameEnums.GetHighestMapLevel( GameEnums.ELEMENTS.JUNGLE ) ) &&
 			PlayerProfileManager.Instance.IsLevelUnlocked( GameEnums.ELEMENTS.STONE , GameEnums.GetHighestMapLevel( GameEnums.ELEMENTS.STONE ) ) &&
 			PlayerProfileManager.Instance.IsLevelUnlocked( GameEnums.ELEMENTS.WATER , GameEnums.GetHighestMapLevel( GameEnums.ELEMENTS.WATER ) );
-        return lZoneUnlocked;
     }
 
     /// <summary>
@@ -1259,8 +1257,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	/// throws.
 	/// </summary>
 	private int GetUnlockedCustoIndex(int i , int j , int k ){
-		int l_idx = i + j * ELEMENT_COUNT + k * ELEMENT_COUNT * 9;
-		return l_idx;
+		return i + j * ELEMENT_COUNT + k * ELEMENT_COUNT * 9;
 	}
 
 	/// <summary>

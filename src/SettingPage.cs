@@ -65,8 +65,7 @@ public class SettingPage : UIScreen {
 
     string GetUrlLanguage() {
         string language = MonoSingleton<LocalizationManager>.Instance.GetLanguage();
-        string urlLanguage = ConvertLanguageToURL(language);
-        return urlLanguage;
+        return ConvertLanguageToURL(language);
     }
 
     /// <summary>
