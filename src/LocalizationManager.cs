@@ -30,14 +30,14 @@ public class LocalizationManager : MonoSingleton<LocalizationManager>
 		// Splits on the platform newline, so a file with other line endings stays one line and
 		// gets no keys. Each line is "key;value" and a later duplicate key overwrites the earlier
 		// one.
-		string[] result = m_LocData.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.None);
+		string[] lines = m_LocData.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.None);
 
-		for (int i=0; i<result.Length; i++)
+		for (int i=0; i<lines.Length; i++)
 		{
-			string[] s = result[i].Split(new string[] { ";" }, System.StringSplitOptions.None);
-			if (s.Length > 1)
+			string[] keyValue = lines[i].Split(new string[] { ";" }, System.StringSplitOptions.None);
+			if (keyValue.Length > 1)
 			{
-				m_Localization[s[0]] = s[1];
+				m_Localization[keyValue[0]] = keyValue[1];
 			}
 		}
 	}
@@ -164,12 +164,12 @@ public class LocalizationManager : MonoSingleton<LocalizationManager>
 		// Normalises e.g. "en-GB" to "en_gb" before splitting into language and country.
 		aDeviceLocale = aDeviceLocale.Replace("-", "_");
 		aDeviceLocale = aDeviceLocale.ToLower();
-		string[] ss = aDeviceLocale.Split(new string[] { "_" }, System.StringSplitOptions.None);
-		string lLanguage = ss[0];
+		string[] lLocaleParts = aDeviceLocale.Split(new string[] { "_" }, System.StringSplitOptions.None);
+		string lLanguage = lLocaleParts[0];
 		string lCountry = string.Empty;
 
-		if (ss.Length > 1)
-			lCountry = ss[1];
+		if (lLocaleParts.Length > 1)
+			lCountry = lLocaleParts[1];
 
 		//If we have language with country code (ex. English - US)
 		if(lLanguage == "en" || lLanguage == "zh")
