@@ -846,9 +846,9 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	private GameEnums.ELEMENTS GetUnlockablePartElementFromCSV( string aString )
 	{
 		// Only the text before the first '_' is matched.
-		string[] lpartSlotAndElementStrings = aString.Split( new string[] { "_" }, StringSplitOptions.None );
+		string[] lNameParts = aString.Split( new string[] { "_" }, StringSplitOptions.None );
 
-		switch( lpartSlotAndElementStrings[0] )
+		switch( lNameParts[0] )
 		{
 		case "tahu" :
 			return GetHeroElement( GameEnums.HEROES.TAHU_FIRE );
@@ -863,7 +863,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		case "onua" :
 			return GetHeroElement( GameEnums.HEROES.ONUA_EARTH );
 		default:
-			Debug.LogWarning("Could not find hero type for string " + lpartSlotAndElementStrings[0] );
+			Debug.LogWarning("Could not find hero type for string " + lNameParts[0] );
 			return GetHeroElement( GameEnums.HEROES.ONUA_EARTH );
 		}
 	}
