@@ -271,7 +271,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 			m_CustomizationPartsUnlocked[l_j] = new PartAvailabilityInfo();
 		}
 
-		m_TutorialSeen = new bool[6];
+		m_TutorialSeen = new bool[(int)GameEnums.TUTORIAL.COUNT];
 		m_BossKillHeroInfo = new BossKillHeroInfo[ELEMENT_COUNT];
 		for ( int l_j = 0 ; l_j < ELEMENT_COUNT ; l_j++ )
 		{
@@ -419,7 +419,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	}
 	private void ReadSeenTutorial(BinaryReader aReader)
 	{
-		for ( int l_i = 0 ; l_i < 6 ; l_i++ )
+		for ( int l_i = 0 ; l_i < (int)GameEnums.TUTORIAL.COUNT ; l_i++ )
 		{
 			OptzSerializer<bool>.Read( aReader, ref m_TutorialSeen[l_i] );
 		}
@@ -528,7 +528,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	}
 	private void WriteSeenTutorial( BinaryWriter aWriter)
 	{
-		for ( int l_i = 0 ; l_i < 6 ; l_i++ )
+		for ( int l_i = 0 ; l_i < (int)GameEnums.TUTORIAL.COUNT ; l_i++ )
 		{
 			OptzSerializer<bool>.Write( aWriter, m_TutorialSeen[l_i] );
 		}
@@ -720,7 +720,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		GenerateLockedPartsList();
 
 		//Cinematiques
-		for( int l_j = 0 ; l_j < 6 ; l_j++ )
+		for( int l_j = 0 ; l_j < (int)GameEnums.TUTORIAL.COUNT ; l_j++ )
 		{
 			m_TutorialSeen[l_j] = false;
 		}
@@ -929,7 +929,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 			}
 		}
 
-		for( int l_j = 0 ; l_j < 6; l_j++ )
+		for( int l_j = 0 ; l_j < (int)GameEnums.TUTORIAL.COUNT; l_j++ )
 		{
 			m_TutorialSeen[l_j] = true;
 		}
