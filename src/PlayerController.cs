@@ -1118,27 +1118,27 @@ public class PlayerController : MonoBehaviour
 						// wins.
 						for (int i = 0; i < closeEnemies.Length; ++i)
 						{
-							Transform test = closeEnemies[i].transform;
+							Transform candidate = closeEnemies[i].transform;
 							
-							if (test.gameObject.GetComponent<BossLordSkullSpider>() != null)
+							if (candidate.gameObject.GetComponent<BossLordSkullSpider>() != null)
 							{
-								minTrans = test;
+								minTrans = candidate;
 								break;
 							}
 							
 							if ((minTrans.gameObject.GetComponent<BaseAttackableObject>().IsShielded()) &&
-								(!test.gameObject.GetComponent<BaseAttackableObject>().IsShielded()))
+								(!candidate.gameObject.GetComponent<BaseAttackableObject>().IsShielded()))
 							{
-								minTrans = test;
+								minTrans = candidate;
 								minDist = Vector3.Distance(hitpoint, minTrans.position);
 							}
 							else
 							{
-								float dist2 = Vector3.Distance(hitpoint, test.position);
+								float dist2 = Vector3.Distance(hitpoint, candidate.position);
 								
 								if (minDist > dist2)
 								{
-									minTrans = test;
+									minTrans = candidate;
 									minDist = dist2;
 								}
 							}

@@ -232,8 +232,6 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 
 	protected override void Init()
 	{
-		int toto = 34;
-		toto++;
 		// The launcher creates this manager on a new object: the parts CSV ships in Resources.
 		m_UnlockablePartsCSV = ((TextAsset)Resources.Load("UnlockableParts", typeof(TextAsset))).text;
 	}
