@@ -258,10 +258,10 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		// One more row than ELEMENT_COUNT, as in the read and write loops, which must keep the
 		// same bounds.
 		m_ShouldGiveLootOnThisLevel = new bool[ELEMENT_COUNT+1,5];
-		m_CustomizationParts = new int[ELEMENT_COUNT,9];
+		m_CustomizationParts = new int[ELEMENT_COUNT,(int)GameEnums.CUSTOMIZATION_PART.COUNT];
 		
 		// 6 * 9 * 6 = 324 entries, one per hero element, slot and part element.
-		int lNbBitTotalToToggle = ELEMENT_COUNT * 9 * ELEMENT_COUNT;
+		int lNbBitTotalToToggle = ELEMENT_COUNT * (int)GameEnums.CUSTOMIZATION_PART.COUNT * ELEMENT_COUNT;
 		m_CustomizationPartsUnlocked = new PartAvailabilityInfo[lNbBitTotalToToggle];
 		
 		for( int l_j = 0 ; l_j < lNbBitTotalToToggle ; l_j++ )
@@ -382,7 +382,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	{
 		for ( int lHeroElement = 0 ; lHeroElement < ELEMENT_COUNT ; ++lHeroElement )
 		{
-			for ( int lPart = 0 ; lPart < 9 ; ++lPart )
+			for ( int lPart = 0 ; lPart < (int)GameEnums.CUSTOMIZATION_PART.COUNT ; ++lPart )
 			{
 				OptzSerializer<int>.Read( aReader, ref m_CustomizationParts[lHeroElement,lPart] );
 			}
@@ -403,7 +403,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		int lIdx = 0 ; 
 		for ( int lHeroElement = 0 ; lHeroElement < ELEMENT_COUNT ; ++lHeroElement )
 		{
-			for ( int lSlot = 0 ; lSlot < 9 ; lSlot++ )
+			for ( int lSlot = 0 ; lSlot < (int)GameEnums.CUSTOMIZATION_PART.COUNT ; lSlot++ )
 			{
 				for ( int lPart = 0 ; lPart < ELEMENT_COUNT; lPart++  )
 				{
@@ -491,7 +491,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	{
 		for ( int lHeroElement = 0 ; lHeroElement < ELEMENT_COUNT ; ++lHeroElement )
 		{
-			for ( int lPart = 0 ; lPart < 9 ; ++lPart )
+			for ( int lPart = 0 ; lPart < (int)GameEnums.CUSTOMIZATION_PART.COUNT ; ++lPart )
 			{
 				OptzSerializer<int>.Write( aWriter, m_CustomizationParts[lHeroElement,lPart] );
 			}
@@ -512,7 +512,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		int lIdx = 0;
 		for ( int lHeroElement = 0 ; lHeroElement < ELEMENT_COUNT ; ++lHeroElement )
 		{
-			for ( int lSlot = 0 ; lSlot < 9 ; lSlot++ )
+			for ( int lSlot = 0 ; lSlot < (int)GameEnums.CUSTOMIZATION_PART.COUNT ; lSlot++ )
 			{
 				for ( int lPart = 0 ; lPart < ELEMENT_COUNT; lPart++  )
 				{
@@ -638,7 +638,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		//Customization
 		for ( int lHeroElement = 0 ; lHeroElement < ELEMENT_COUNT ; ++lHeroElement )
 		{
-			for ( int lPart = 0 ; lPart < 9 ; ++lPart )
+			for ( int lPart = 0 ; lPart < (int)GameEnums.CUSTOMIZATION_PART.COUNT ; ++lPart )
 			{
 				// Slot 4 is the protector; every other slot starts with the hero's own element.
 				if( lPart != 4 )
@@ -668,7 +668,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 			}
 		}
 	
-		int lNbBitTotalToToggle = ELEMENT_COUNT * 9 * ELEMENT_COUNT;
+		int lNbBitTotalToToggle = ELEMENT_COUNT * (int)GameEnums.CUSTOMIZATION_PART.COUNT * ELEMENT_COUNT;
 		m_CustomizationPartsUnlocked = new PartAvailabilityInfo[lNbBitTotalToToggle];
 		for( int l_j = 0 ; l_j < lNbBitTotalToToggle  ; l_j++ )
 		{
@@ -679,7 +679,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		// own element is. GenerateLockedPartsList then marks further parts unlockable.
 		for( int lHeroElem = 0 ; lHeroElem < ELEMENT_COUNT  ; lHeroElem++)
 		{
-			for( int lPartIdx = 0 ; lPartIdx < 9 ; lPartIdx++ )
+			for( int lPartIdx = 0 ; lPartIdx < (int)GameEnums.CUSTOMIZATION_PART.COUNT ; lPartIdx++ )
 			{
 				//Specific to starting protectors 
 				if( lPartIdx == 4 )
@@ -905,7 +905,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 		
 		for( int lHeroElem = 0 ; lHeroElem < ELEMENT_COUNT  ; lHeroElem++)
 		{
-			for( int lPartIdx = 0 ; lPartIdx < 9 ; lPartIdx++ )
+			for( int lPartIdx = 0 ; lPartIdx < (int)GameEnums.CUSTOMIZATION_PART.COUNT ; lPartIdx++ )
 			{
 				for( int lPart = 0 ; lPart < ELEMENT_COUNT ; lPart++ )
 				{
@@ -1111,7 +1111,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	{
 		int lHeroElemIdx = (int)GetHeroElement(aHero);
 		// Slot 4 (protector) is always on, so it is never reported as unseen.
-		for ( int lPartSlot = 0 ; lPartSlot < 9 ; lPartSlot++ )
+		for ( int lPartSlot = 0 ; lPartSlot < (int)GameEnums.CUSTOMIZATION_PART.COUNT ; lPartSlot++ )
 		{
 			//Its permanently on no need to verify
 			if( lPartSlot == 4 )
@@ -1255,7 +1255,7 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	/// throws.
 	/// </summary>
 	private int GetUnlockedCustoIndex(int i , int j , int k ){
-		return i + j * ELEMENT_COUNT + k * ELEMENT_COUNT * 9;
+		return i + j * ELEMENT_COUNT + k * ELEMENT_COUNT * (int)GameEnums.CUSTOMIZATION_PART.COUNT;
 	}
 
 	/// <summary>
@@ -1264,9 +1264,9 @@ public class PlayerProfileManager : MonoSingleton<PlayerProfileManager>
 	/// </summary>
 	private void GetIJKFromCustoIndex( int aIdx , out int i , out int j , out int k )
 	{
-		k = aIdx / ( ELEMENT_COUNT * 9 );
-		j = ( aIdx - k*ELEMENT_COUNT * 9 ) /ELEMENT_COUNT ;
-		i = aIdx - k*ELEMENT_COUNT * 9 - j*ELEMENT_COUNT;
+		k = aIdx / ( ELEMENT_COUNT * (int)GameEnums.CUSTOMIZATION_PART.COUNT );
+		j = ( aIdx - k*ELEMENT_COUNT * (int)GameEnums.CUSTOMIZATION_PART.COUNT ) /ELEMENT_COUNT ;
+		i = aIdx - k*ELEMENT_COUNT * (int)GameEnums.CUSTOMIZATION_PART.COUNT - j*ELEMENT_COUNT;
 	}
 
 	/// <summary>
